@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component. Start and Update do nothing.
+/// </summary>
+public class MapManager : MonoBehaviour
+{
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}
