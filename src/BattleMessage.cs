@@ -953,7 +953,7 @@ public class BattleMessage: MonoBehaviour {
         //// 图传离线 Camer[0]为一云台相机sFPVCameraDetect 为图传数据
         ProcessModuleOffline(ref CameraModuleFlag, data.rdata.robotModule.camera, "图传", data.rdata.robotModule.cameraNum);
         //// 电源模块离线
-        ProcessModuleOffline(ref PMModuleFlag, data.rdata.robotModule.powerModule, "电源模块",1);
+        ProcessModuleOffline(ref PMModuleFlag, data.rdata.robotModule.powerModule, "电源",1);
         //// RFID离线
         ProcessModuleOffline(ref RFIDModuleFlag, data.rdata.robotModule.rfid[0], "RFID", data.rdata.robotModule.rfidNum);
         //// 灯条离线

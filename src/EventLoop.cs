@@ -32,6 +32,11 @@ public class EventLoop
         }
     }
 
+    public void AddEvent<T>(int id, Action<T> del) where T : BaseEvent
+    {
+        AddEvent(id, (Delegate)del);
+    }
+
     public void RemoveEvent(int id, Delegate del)
     {
         if (m_funArr[id] != null)

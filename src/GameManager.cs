@@ -47,8 +47,8 @@ public class GameManager : MonoBehaviour
         //按顺序加载manager
         var threadpool = ThreadPool.Instance;
         var evloop = ThreadPool.MainLoop;
-        var evredundancydownloop = ThreadPool.RMRobotGateLoop;
-        var evredundancyuploop = ThreadPool.UINetLoop;
+        var evredundancydownloop = ThreadPool.RedundancyDownLinkLoop;
+        var evredundancyuploop = ThreadPool.RedundancyUpLinkLoop;
         m_mainLoop = evloop;
 
         NetManager netmgr = UINetManager.Instance;

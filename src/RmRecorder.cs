@@ -91,6 +91,7 @@ public class RmRecorder : MonoSingleton<RmRecorder>
     public static extern void Regist_Log_Outpu_WARNING(Output_WARNING callback);
     [DllImport("ffmpeg_writer", EntryPoint = "Regist_Log_Outpu_INFO")]
     public static extern void Regist_Log_Outpu_INFO(Output_INFO callback);
+    static Output_ERRO logErro; static Output_WARNING logWarning; static Output_INFO logInfo;
 
     #endregion
 
@@ -118,10 +119,10 @@ public class RmRecorder : MonoSingleton<RmRecorder>
         Debuger.Log(DebugLogEnum.GAMESERVICE, "显卡类型：" + graphicsDeviceVendor);
 
 
-        //注册输出日志
-        Regist_Log_Outpu_ERRO(OutputERRO);
-        Regist_Log_Outpu_WARNING(OutputWarning);
-        Regist_Log_Outpu_INFO(OutputLog);
+        //注册输出日志 (delegates kept in fields so the collector does not free them while native holds them)
+        Regist_Log_Outpu_ERRO(logErro = OutputERRO);
+        Regist_Log_Outpu_WARNING(logWarning = OutputWarning);
+        Regist_Log_Outpu_INFO(logInfo = OutputLog);
     }
 
     public void StartRecord()
@@ -224,7 +225,7 @@ public class RmRecorder : MonoSingleton<RmRecorder>
             {
                 yield break;
             }
-            record_during += Time.time;
+            record_during += Time.deltaTime;
             //渲染摄像机
             var prevTarget = targetCamera.targetTexture;
             targetCamera.targetTexture = frameBuffer;

@@ -73,6 +73,7 @@ public class TeammateRobot : MonoBehaviour
 
         this.idShow.sprite = SpriteManager.Get(path);
         this.buffgrid.InitId(_id);
+        this.GetComponentInChildren<TeammateRobotBlood>().Init(_id);
     }
 
     void Update()

@@ -1,0 +1,47 @@
+using System;
+using Xunit;
+
+public class EventLoopTests
+{
+    class PingEvent : BaseEvent
+    {
+        public PingEvent() : base(326) { }
+    }
+
+    // Pumps the loop as GameManager does each frame.
+    static void Pump(EventLoop loop)
+    {
+        BaseEvent ev;
+        while ((ev = loop.GetEvent()) != null)
+        {
+            loop.SendEvent(ev);
+        }
+    }
+
+    [Fact]
+    public void PostedEventReachesHandlerWhenPumped()
+    {
+        var loop = new EventLoop();
+        int got = 0;
+        new Notifier(loop).AddEvent(326, new Action<PingEvent>(e => got++));
+        loop.PostEvent(new PingEvent());
+        Assert.Equal(0, got);
+        Pump(loop);
+        Assert.Equal(1, got);
+    }
+
+    [Fact]
+    public void ClearRemovesOnlyItsOwnRegistrations()
+    {
+        var loop = new EventLoop();
+        int mine = 0, other = 0;
+        var a = new Notifier(loop);
+        a.AddEvent(326, new Action<PingEvent>(e => mine++));
+        new Notifier(loop).AddEvent(326, new Action<PingEvent>(e => other++));
+        a.Clear();
+        loop.PostEvent(new PingEvent());
+        Pump(loop);
+        Assert.Equal(0, mine);
+        Assert.Equal(1, other);
+    }
+}
