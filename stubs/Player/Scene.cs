@@ -11,7 +11,8 @@ public static class Scene
         camera.AddComponent<RmRecorder>().targetCamera = cam;
         camera.AddComponent<RMVideoRecoder>();
         var gm = Root("GameManager");
-        gm.AddComponent<GameManager>();
+        // GameManager.bReadUserInput is set in the scene; RM_READ_USER_INPUT=0 turns it off.
+        gm.AddComponent<GameManager>().bReadUserInput = System.Environment.GetEnvironmentVariable("RM_READ_USER_INPUT") != "0";
         gm.AddComponent<ClientManager>();
         gm.AddComponent<SpriteManager>();
         gm.AddComponent<MessageListener>();

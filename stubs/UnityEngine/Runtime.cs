@@ -135,10 +135,27 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 position) => position;
     }
 
+    /// <summary>Plays no clip; a state listed in events ("state=Method") calls that method on the
+    /// object's scripts when its clip of clipLength seconds ends, as an animation event does.</summary>
     public class Animator : Behaviour
     {
         internal string state;
-        public void Play(string stateName) => state = stateName;
+        public string[] events = new string[0];
+        public float clipLength = 0.5f;
+        float m_end = -1;
+        public void Play(string stateName)
+        {
+            state = stateName;
+            m_end = Time.time + clipLength;
+        }
+        void Update()
+        {
+            if (m_end < 0 || Time.time < m_end) return;
+            m_end = -1;
+            foreach (var e in events)
+                if (e.StartsWith(state + "="))
+                    foreach (var b in gameObject.GetComponents<Behaviour>()) PlayerLoop.Call(b, e.Substring(state.Length + 1));
+        }
     }
 }
 
