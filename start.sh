@@ -13,10 +13,10 @@ bin=bin/Debug/net10.0
 dev="$root/stubs/Devices/$bin/Devices.dll"
 : > ccs.in
 : > vtm.in
-trap 'trap "" TERM; kill 0' EXIT
+trap 'pkill -P $$' EXIT
 dotnet "$root/stubs/RefereeServer/$bin/RefereeServer.dll" 127.0.0.1 6001 "$scenario" > server.log 2>&1 &
 dotnet "$dev" rc 7 > rc.log 2>&1 &
-tail -f ccs.in | dotnet "$dev" ccs 8 5 > ccs.log 2>&1 &
-tail -f vtm.in | dotnet "$dev" vtm 9 > vtm.log 2>&1 &
+tail -f --pid=$$ ccs.in | dotnet "$dev" ccs 8 5 > ccs.log 2>&1 &
+tail -f --pid=$$ vtm.in | dotnet "$dev" vtm 9 > vtm.log 2>&1 &
 sleep 2
 RM_RC_PORT=7 RM_CCS_PORT=8 RM_VTM_PORT=9 dotnet "$root/stubs/Player/$bin/RMClient.dll"

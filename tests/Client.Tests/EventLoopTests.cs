@@ -1,6 +1,9 @@
 using System;
 using Xunit;
 
+// The engine stand-in holds one scene and the event loops are static: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public class EventLoopTests
 {
     class PingEvent : BaseEvent
