@@ -21,11 +21,11 @@ public static class Debuger
     }
 
     /// <summary>
-    /// (type, format, args...) or (type, string[] parts): the first item is the format of the rest.
+    /// (type, part, part...) or (type, string[] parts): the parts joined by spaces.
     /// </summary>
-    public static void Log(DebugLogEnum type, params object[] args)
+    public static void Log(DebugLogEnum type, params object[] parts)
     {
-        LogFormat(type, args[0].ToString(), args[1..]);
+        Log(type, string.Join(" ", parts));
     }
 
     public static void LogFormat(DebugLogEnum type, string format, params object[] args)
