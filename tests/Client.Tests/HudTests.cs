@@ -81,8 +81,8 @@ public class HudTests : IDisposable
     // Posts as the net reader does and pumps MainLoop as GameManager does.
     private static void Post(int id, object proto)
     {
-        ThreadPool.MainLoop.PostEvent(new RecvProtoEvent(id) { proto = proto });
-        for (BaseEvent ev; (ev = ThreadPool.MainLoop.GetEvent()) != null;) ThreadPool.MainLoop.SendEvent(ev);
+        TestLoop.Post(id, proto);
+        TestLoop.Pump(ThreadPool.MainLoop);
     }
 
     private static T At<T>(Component root, string path) => root.transform.Find(path).GetComponent<T>();
@@ -294,10 +294,11 @@ public class HudTests : IDisposable
 
         var server = new TcpListener(IPAddress.Loopback, 0);
         server.Start();
+        Assert.True(UINetManager.Instance.Connect("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port));
+        // The peer closes after the client (finally below): a server that drops first logs the client out.
+        using TcpClient peer = server.AcceptTcpClient();
         try
         {
-            Assert.True(UINetManager.Instance.Connect("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port));
-            using TcpClient peer = server.AcceptTcpClient();
             PlayerLoop.PressKey(KeyCode.F1);
             PlayerLoop.RunFrame();
             byte[] body = NetManager.ReadFrame(peer.GetStream(), out ProtoHeader header);
