@@ -11,6 +11,7 @@ using Proto;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestLoop;
 
 [CollectionDefinition("Actions", DisableParallelization = true)]
 public class ActionsCollection { }
@@ -78,24 +79,11 @@ public class ActionTests : IDisposable
         return g;
     }
 
-    // Frames as the player runs them, MainLoop pumped first as GameManager.Update does.
-    private static void Frames(int n)
-    {
-        for (int i = 0; i < n; i++)
-        {
-            BaseEvent ev;
-            while ((ev = ThreadPool.MainLoop.GetEvent()) != null) ThreadPool.MainLoop.SendEvent(ev);
-            PlayerLoop.RunFrame();
-        }
-    }
-
     private static void Key(KeyCode key)
     {
         PlayerLoop.PressKey(key);
         Frames(1);
     }
-
-    private static void Post(int id, object proto) => ThreadPool.MainLoop.PostEvent(new RecvProtoEvent(id) { proto = proto });
 
     private static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
     private static GameObject Find(GameObject g, string path) => g.transform.Find(path).gameObject;

@@ -12,6 +12,7 @@ using rv;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestLoop;
 
 [CollectionDefinition("Alerts", DisableParallelization = true)]
 public class AlertsCollection { }
@@ -86,20 +87,8 @@ public class AlertTests : IClassFixture<AlertScene>, IDisposable
         return g;
     }
 
-    // Frames as the player runs them, MainLoop pumped first as GameManager.Update does.
-    private static void Frames(int n)
-    {
-        for (int i = 0; i < n; i++)
-        {
-            BaseEvent ev;
-            while ((ev = ThreadPool.MainLoop.GetEvent()) != null) ThreadPool.MainLoop.SendEvent(ev);
-            PlayerLoop.RunFrame();
-        }
-    }
-
     private static List<Transform> Children(Transform t) => Enumerable.Range(0, t.childCount).Select(t.GetChild).ToList();
 
-    private static void Post(int id, object proto) => ThreadPool.MainLoop.PostEvent(new RecvProtoEvent(id) { proto = proto });
 
     private static ShowMessage Marquee(MarqueeType type, string args, byte team = 255)
     {

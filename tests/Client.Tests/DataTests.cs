@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestLoop;
 
 [CollectionDefinition("Data", DisableParallelization = true)]
 public class DataCollection { }
@@ -23,19 +24,6 @@ public class DataTests : System.IDisposable
         PlayerLoop.DestroyNow(m_root);
         m_data.LoginStatus = 0;
     }
-
-    // Frames as the player runs them, MainLoop pumped first as GameManager.Update does.
-    private static void Frames(int n)
-    {
-        for (int i = 0; i < n; i++)
-        {
-            BaseEvent ev;
-            while ((ev = ThreadPool.MainLoop.GetEvent()) != null) ThreadPool.MainLoop.SendEvent(ev);
-            PlayerLoop.RunFrame();
-        }
-    }
-
-    private static void Post(int id, object proto) => ThreadPool.MainLoop.PostEvent(new RecvProtoEvent(id) { proto = proto });
 
     private T Add<T>(string name) where T : Component
     {

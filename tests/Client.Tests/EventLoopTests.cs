@@ -11,16 +11,6 @@ public class EventLoopTests
         public PingEvent() : base(326) { }
     }
 
-    // Pumps the loop as GameManager does each frame.
-    static void Pump(EventLoop loop)
-    {
-        BaseEvent ev;
-        while ((ev = loop.GetEvent()) != null)
-        {
-            loop.SendEvent(ev);
-        }
-    }
-
     [Fact]
     public void PostedEventReachesHandlerWhenPumped()
     {
@@ -29,7 +19,7 @@ public class EventLoopTests
         new Notifier(loop).AddEvent(326, new Action<PingEvent>(e => got++));
         loop.PostEvent(new PingEvent());
         Assert.Equal(0, got);
-        Pump(loop);
+        TestLoop.Pump(loop);
         Assert.Equal(1, got);
     }
 
@@ -43,7 +33,7 @@ public class EventLoopTests
         new Notifier(loop).AddEvent(326, new Action<PingEvent>(e => other++));
         a.Clear();
         loop.PostEvent(new PingEvent());
-        Pump(loop);
+        TestLoop.Pump(loop);
         Assert.Equal(0, mine);
         Assert.Equal(1, other);
     }

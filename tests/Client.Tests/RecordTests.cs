@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static TestLoop;
 
 [CollectionDefinition("Record", DisableParallelization = true)]
 public class RecordCollection { }
@@ -55,20 +56,6 @@ public class RecordTests : IClassFixture<RecordScene>, IDisposable
         Frames(40);
         Sync(GameStatus.NotStarted);
         m_data.LoginStatus = 0;
-    }
-
-    // Frames as the player runs them, MainLoop pumped first as GameManager.Update does.
-    private static void Frames(int n)
-    {
-        for (int i = 0; i < n; i++)
-        {
-            BaseEvent ev;
-            while ((ev = ThreadPool.MainLoop.GetEvent()) != null)
-            {
-                ThreadPool.MainLoop.SendEvent(ev);
-            }
-            PlayerLoop.RunFrame();
-        }
     }
 
     private static void Progress(GameStatus s)

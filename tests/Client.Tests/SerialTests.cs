@@ -87,8 +87,7 @@ public class SerialTests : IClassFixture<SerialFixture>
         while (!cond())
         {
             Assert.True(DateTime.Now < end, "timed out");
-            BaseEvent ev;
-            while ((ev = ThreadPool.MainLoop.GetEvent()) != null) ThreadPool.MainLoop.SendEvent(ev);
+            TestLoop.Pump(ThreadPool.MainLoop);
             Thread.Sleep(10);
         }
     }
