@@ -431,6 +431,14 @@ public class ExchangePanel2023 : MonoBehaviour
         for (int i = 0; i < choose_items.Count; ++i)
             choose_items[i].Init();
     }
+
+    void OnDestroy()
+    {
+        if (notifier != null)
+        {
+            notifier.Clear();
+        }
+    }
 }
 
 

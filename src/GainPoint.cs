@@ -167,4 +167,12 @@ public class GainPoint : MonoBehaviour
         blueIcon.sprite = SpriteManager.Get("Elements-BloodPack-PackVolumn-Blue-Norm@2x");
         middleIcon.sprite = SpriteManager.Get("Elements-BloodPack-Mid-Loading@2x");
     }
+
+    void OnDestroy()
+    {
+        if (notifier != null)
+        {
+            notifier.Clear();
+        }
+    }
 }

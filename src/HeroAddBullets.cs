@@ -312,4 +312,12 @@ public class HeroAddBullets : MonoBehaviour
     {
         borderAni.StopAndEmpty();
     }
+
+    void OnDestroy()
+    {
+        if (notifier != null)
+        {
+            notifier.Clear();
+        }
+    }
 }

@@ -119,4 +119,12 @@ public class TeammateItem : MonoBehaviour
             }
         }
     }
+
+    void OnDestroy()
+    {
+        if (notifier != null)
+        {
+            notifier.Clear();
+        }
+    }
 }

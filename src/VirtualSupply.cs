@@ -345,4 +345,12 @@ public class VirtualSupply : MonoBehaviour {
     {
         borderAni.StopAndEmpty();
     }
+
+    void OnDestroy()
+    {
+        if (notifier != null)
+        {
+            notifier.Clear();
+        }
+    }
 }
