@@ -18,8 +18,6 @@ public static class Program
     {
         Scene.Build();
         PlayerLoop.StartPending();
-        try { Scene.CreateWidgets(); }
-        catch (Exception e) { PlayerLoop.Report(e); }
         new Thread(() =>
         {
             string line;
@@ -59,6 +57,8 @@ public static class Program
             {
                 case "": break;
                 case "key": PlayerLoop.PressKey(Enum.Parse<KeyCode>(rest, true)); break;
+                case "hold": PlayerLoop.HoldKey(Enum.Parse<KeyCode>(rest, true), true); break;
+                case "release": PlayerLoop.HoldKey(Enum.Parse<KeyCode>(rest, true), false); break;
                 case "click": error = PlayerLoop.Click(rest); break;
                 case "rclick": error = PlayerLoop.Click(rest, true); break;
                 case "hover": error = PlayerLoop.Hover(rest); break;

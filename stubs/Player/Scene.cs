@@ -22,6 +22,8 @@ public static class Scene
         foreach (var name in new[] { "BattlePanel", "Panel_0", "Panel_1", "Panel_2", "CustomUICanvas" })
             new GameObject(name).transform.SetParent(canvas.transform, false);
         canvas.transform.Find("CustomUICanvas").gameObject.AddComponent<CustomUICtl>();
+        // BattlePanel's GameProgressWidgets makes the settings panel, and the HUD once logged in.
+        canvas.transform.Find("BattlePanel").gameObject.AddComponent<GameProgressWidgets>();
         foreach (var root in new[] { camera, gm, canvas }) root.SetActive(true);
     }
 
@@ -30,39 +32,5 @@ public static class Scene
         var g = new GameObject(name);
         g.SetActive(false);
         return g;
-    }
-
-    /// <summary>The HUD widgets, made after the roots' Start.</summary>
-    public static void CreateWidgets()
-    {
-        Transform canvas = GameObject.Find("Canvas").transform, battlePanel = canvas.Find("BattlePanel"),
-            panel_0 = canvas.Find("Panel_0"), panel_1 = canvas.Find("Panel_1"), panel_2 = canvas.Find("Panel_2");
-        // ---- widgets: each helper adds its own lines below ----
-        UIWidgetFactory.Instance.CreateBattleMessage(battlePanel);
-        UIWidgetFactory.Instance.CreateRuneTabPanel(battlePanel);
-        UIWidgetFactory.Instance.CreateMapPanel(panel_1);
-        UIWidgetFactory.Instance.CreateMessageCenter(panel_1);
-        // hud: 比赛阶段的界面由 GameProgressWidgets 创建
-        battlePanel.gameObject.AddComponent<GameProgressWidgets>();
-        UIWidgetFactory.Instance.CreateTopWidget(battlePanel);
-        UIWidgetFactory.Instance.CreateStatusbar(battlePanel);
-        UIWidgetFactory.Instance.CreateTeammateItem(battlePanel);
-        UIWidgetFactory.Instance.CreateGuardItem(battlePanel);
-        UIWidgetFactory.Instance.CreateOutpostItem(battlePanel);
-        UIWidgetFactory.Instance.CreateCoinItem(battlePanel);
-        UIWidgetFactory.Instance.CreateGainPointItem(battlePanel);
-        UIWidgetFactory.Instance.CreateControlZone(battlePanel);
-        UIWidgetFactory.Instance.CreateSundryItem(battlePanel);
-        UIWidgetFactory.Instance.CreateSkillUpItem(battlePanel);
-        UIWidgetFactory.Instance.CreateMinerCountItem(battlePanel);
-        UIWidgetFactory.Instance.CreateGuardWarningPanel(battlePanel);
-        UIWidgetFactory.Instance.CreateTabItem(panel_1);
-        // actions: 操作手功能 (空中支援、补给、释放矿石、矿石兑换) 和设置面板
-        UIWidgetFactory.Instance.CreateAirplaneStatusbar(battlePanel);
-        UIWidgetFactory.Instance.CreateSupplyItem(battlePanel);
-        UIWidgetFactory.Instance.CreateSupplyHeroItem(battlePanel);
-        UIWidgetFactory.Instance.CreateGripperItem(battlePanel);
-        UIWidgetFactory.Instance.CreateExchangeItem(battlePanel);
-        UIWidgetFactory.Instance.CreateSettingPanel(panel_2);
     }
 }

@@ -25,6 +25,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
         static readonly HashSet<int> pendingButtons = new HashSet<int>();
         internal static readonly HashSet<int> buttonsDown = new HashSet<int>();
         internal static readonly List<string> guiLabels = new List<string>();
@@ -312,6 +313,13 @@ namespace UnityEngine
         public static void PressKey(KeyCode key)
         {
             lock (pendingKeys) pendingKeys.Add(key);
+        }
+
+        /// <summary>Holds the key (down during the next frame, held until released) or releases it.</summary>
+        public static void HoldKey(KeyCode key, bool hold)
+        {
+            if (!hold) keysHeld.Remove(key);
+            else if (keysHeld.Add(key)) PressKey(key);
         }
 
         public static void MoveMouse(float x, float y) => Input.mousePosition = new Vector3(x, y, 0);

@@ -24,9 +24,9 @@ namespace UnityEngine
 
     public static class Input
     {
-        /// <summary>A key fed by the host counts as down, and held, for one frame.</summary>
+        /// <summary>A key fed by the host counts as down, and held, for one frame; a held key until it is released.</summary>
         public static bool GetKeyDown(KeyCode key) => PlayerLoop.keysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => PlayerLoop.keysDown.Contains(key);
+        public static bool GetKey(KeyCode key) => PlayerLoop.keysDown.Contains(key) || PlayerLoop.keysHeld.Contains(key);
         /// <summary>Held during the frame after a host click (0 left, 1 right).</summary>
         public static bool GetMouseButton(int button) => PlayerLoop.buttonsDown.Contains(button);
         public static bool anyKeyDown => PlayerLoop.keysDown.Count > 0;

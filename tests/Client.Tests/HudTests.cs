@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -23,9 +24,8 @@ public class HudCollection { }
 public class HudTests : IDisposable
 {
     private readonly ClientDataManager m_data = ClientDataManager.Instance;
-    private readonly List<GameObject> m_made = new List<GameObject>();
+    private readonly List<UnityEngine.Object> m_made = new List<UnityEngine.Object>();
     private readonly UIWidgetFactory m_factory;
-    private TeammateItem m_teammates;
 
     public HudTests()
     {
@@ -45,12 +45,10 @@ public class HudTests : IDisposable
 
     public void Dispose()
     {
-        // TeammateItem never takes its handlers off MainLoop; drop them with the widget.
-        if (m_teammates != null)
-            ((Notifier)typeof(TeammateItem).GetField("notifier", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_teammates)).Clear();
         m_made.ForEach(PlayerLoop.DestroyNow);
-        foreach (var name in new[] { "AnimationBlueWin(Clone)", "ValidateItem(Clone)" })
-            PlayerLoop.DestroyNow(GameObject.Find(name));
+        foreach (var name in new[] { "BattlePanel", "Panel_0", "Panel_1", "Panel_2" })
+            for (Transform panel = GameObject.Find(name).transform; panel.childCount > 0;)
+                PlayerLoop.DestroyNow(panel.GetChild(0).gameObject);
         for (int i = 0; i < m_data.robotsData.Length; i++) m_data.robotsData[i] = new RobotData { robotID = (byte)i };
         m_data.teamInfos = new[] { new TeamInfo(), new TeamInfo() };
         m_data.controlZoneInfo = new ControlZoneInfo();
@@ -149,7 +147,7 @@ public class HudTests : IDisposable
     public void TeammatesShowAllBeforePreparationAndOnlyConnectedAfter()
     {
         for (int i = 1; i <= 6; i++) Robot(i, i == 1 ? 2 : 1, 100, 200, conn: i <= 2);
-        var list = m_teammates = Make<TeammateItem>(f => f.CreateTeammateItem(f.panel_1));
+        var list = Make<TeammateItem>(f => f.CreateTeammateItem(f.panel_1));
         PlayerLoop.RunFrame();
         Assert.Equal(6, list.redGrid.childCount);
 
@@ -240,12 +238,11 @@ public class HudTests : IDisposable
         m_factory.CreateGuardItem(panel);
         m_factory.CreateOutpostItem(panel);
         var items = new[] { "RedGuardItem(Clone)", "BlueGuardItem(Clone)", "RedOutpostItem(Clone)", "BlueOutpostItem(Clone)" };
-        foreach (var n in items) m_made.Add(panel.Find(n).gameObject);
         PlayerLoop.RunFrames(4);
-        var guard = m_made[0].GetComponent<GuardOutpostItem>();
+        var guard = panel.Find(items[0]).GetComponent<GuardOutpostItem>();
         Assert.Equal(("red_wingman_blood_low", "300", "red_guard_avatar"), (guard.bloodSlid.sprite.name, guard.bullet.text, guard.avatar.sprite.name));
         Assert.True(guard.lowBloodEffect.running);
-        var outpost = m_made[2].GetComponent<GuardOutpostItem>();
+        var outpost = panel.Find(items[2]).GetComponent<GuardOutpostItem>();
         Assert.Equal(("red_wingman_bg_invincible", "red_outpost_avatar"), (outpost.bg.sprite.name, outpost.avatar.sprite.name));
     }
 
@@ -351,6 +348,92 @@ public class HudTests : IDisposable
         m_data.GameProgressStatus = 5;
         PlayerLoop.RunFrame();
         Assert.True(panel == null);
+    }
+
+    // GameProgressWidgets on BattlePanel, as the player's scene has it; its Start makes the settings panel.
+    private Transform Scene()
+    {
+        Transform battle = GameObject.Find("BattlePanel").transform;
+        m_made.Add(battle.gameObject.AddComponent<GameProgressWidgets>());
+        PlayerLoop.RunFrame();
+        return battle;
+    }
+
+    [Fact]
+    public void HudIsMadeAtLoginOnceAndDestroyedAtLogout()
+    {
+        m_data.LoginStatus = 0;
+        Transform battle = Scene();
+        Assert.NotNull(m_factory.panel_2.Find("SettingPanel(Clone)"));
+        Assert.Null(battle.Find("TopRoundItem(Clone)"));
+
+        m_data.LoginStatus = 1;
+        PlayerLoop.RunFrame();
+        Assert.NotNull(battle.Find("TopRoundItem(Clone)"));
+        Assert.NotNull(m_factory.panel_1.Find("MessageCenter(Clone)"));
+        m_data.LoginStatus = 0;
+        PlayerLoop.RunFrame();
+        Assert.Equal(0, battle.childCount);
+        Assert.Null(m_factory.panel_1.Find("MessageCenter(Clone)"));
+        m_data.LoginStatus = 1;
+        PlayerLoop.RunFrames(2);
+        Assert.Single(battle.GetComponentsInChildren<TopRoundItem>());
+    }
+
+    [Fact]
+    public void OperatorWidgetsAreMadeOnlyForTheirRobot()
+    {
+        string[] own = { "AirplaneStatusbarItem(Clone)", "HeroSupplyItem2021(Clone)", "ReleaseMiner(Clone)", "IROStatusPrefab(Clone)", "ExchangeItem2023(Clone)" };
+        m_data.LoginStatus = 0;
+        Transform battle = Scene();
+        foreach (var (type, made) in new[] { (RobotType.Unmanned, "10000"), (RobotType.Hero, "01000"), (RobotType.Engineer, "00111"), (RobotType.Villain, "00000") })
+        {
+            m_data.rdata.robotType = (int)type;
+            m_data.LoginStatus = 1;
+            PlayerLoop.RunFrame();
+            Assert.Equal(made, string.Concat(own.Select(n => battle.Find(n) == null ? "0" : "1")));
+            Assert.NotNull(battle.Find("StandSupplyItem2021(Clone)"));
+            m_data.LoginStatus = 0;
+            PlayerLoop.RunFrame();
+        }
+    }
+
+    [Fact]
+    public void TabPanelShowsWhileTabIsHeldWithItsRowsBuiltAnew()
+    {
+        m_data.GameProgressStatus = 5;
+        Robot(1, 2, 300, 400);
+        Scene();
+        var tab = m_factory.panel_1.Find("TabItem(Clone)").GetComponent<TabItem>();
+        Assert.False(tab.gameObject.activeSelf);
+
+        PlayerLoop.HoldKey(KeyCode.Tab, true);
+        PlayerLoop.RunFrame();
+        Assert.True(tab.gameObject.activeSelf);
+        Assert.Equal(2, tab.red_robotGrid.childCount);
+        PlayerLoop.HoldKey(KeyCode.Tab, false);
+        PlayerLoop.RunFrame();
+        Assert.False(tab.gameObject.activeSelf);
+
+        Robot(4, 1, 100, 200);
+        PlayerLoop.HoldKey(KeyCode.Tab, true);
+        PlayerLoop.RunFrames(2);
+        PlayerLoop.HoldKey(KeyCode.Tab, false);
+        Assert.Equal(3, tab.red_robotGrid.childCount);
+    }
+
+    [Fact]
+    public void PKeyHidesAndShowsTheSettingPanel()
+    {
+        m_data.LoginStatus = 0;
+        Scene();
+        GameObject panel = m_factory.panel_2.Find("SettingPanel(Clone)").gameObject;
+        PlayerLoop.PressKey(KeyCode.P);
+        PlayerLoop.RunFrame();
+        Assert.False(panel.activeSelf);
+        PlayerLoop.PressKey(KeyCode.P);
+        PlayerLoop.RunFrame();
+        Assert.True(panel.activeSelf);
     }
 
     [Fact]
