@@ -1,5 +1,5 @@
 /// <summary>
-/// 音效: 按名字播放. 这里的引擎没有声音输出 (静音), 只记下播放的名字.
+/// 音效: 按名字播放. 这里的引擎没有声音输出 (静音), 只记下播放的名字和音量.
 /// </summary>
 public class AudioManager
 {
@@ -15,6 +15,6 @@ public class AudioManager
 
     public void PlayByName(string name, bool loop = false)
     {
-        Debuger.Log(DebugLogEnum.GAMESERVICE, "播放音效 " + name + (loop ? " (循环)" : ""));
+        Debuger.Log(DebugLogEnum.GAMESERVICE, "播放音效 " + name + " 音量 " + DataManager.Instance.currentVolume + (loop ? " (循环)" : ""));
     }
 }

@@ -16,9 +16,10 @@ public class DataManager
         }
     }
 
-    public int MouseSensitive;
-    public int currentVolume;
-    public int currentBGVolume;
+    //初值同设置面板滑条的初值
+    public int MouseSensitive = 5;
+    public int currentVolume = 50;
+    public int currentBGVolume = 50;
     /// <summary>
     /// 中间大地图是否显示; 显示时可以做地图标记, 空中支援面板隐藏.
     /// </summary>

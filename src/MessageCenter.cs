@@ -87,7 +87,7 @@ public class MessageCenter : MonoBehaviour
     {
         var packet = (ShowMessage)ev.proto;
         var type = (MarqueeType)packet.msg_enum;
-        if (type < MarqueeType.S0_SmallRuneActivated) return;
+        if (type < MarqueeType.S0_SmallRuneActivated || type > MarqueeType.S0_RobotDestroyed) return;
         var info = Encoding.GetEncoding("gb2312").GetString(packet.msg_params);
         var sArray = UserIDConvertor.GetGB2312FromBase64(info.TrimEnd('\0')).TrimEnd('\0').Split(',');
         int id = int.Parse(sArray[0]);

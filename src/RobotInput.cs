@@ -13,9 +13,9 @@ public class RobotInput : MonoSingleton<RobotInput>
 
     void Update()
     {
-        //鼠标发送每帧的移动量
+        //鼠标发送每帧的移动量, 乘以灵敏度 (滑条初值 5 时原样发送)
         Vector3 mouse = Input.mousePosition;
-        Vector3 move = mouse - m_lastMouse;
+        Vector3 move = (mouse - m_lastMouse) * (DataManager.Instance.MouseSensitive / 5f);
         m_lastMouse = mouse;
         if (!GameManager.Instance.bReadUserInput || !SerialPortManager.Instance.IsConnected)
         {

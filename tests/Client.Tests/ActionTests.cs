@@ -295,7 +295,7 @@ public class ActionTests : IDisposable
         Assert.True(m_data.setGunSight);
         Assert.False(Find(g, "UI/CrossPop").activeSelf);
 
-        m_customUI.GetComponent<CustomUICtl>().DrawCustomUI(new CustomUIRawData { figure_name = "a", operate_type = 1 }, "x");
+        new GameObject("a").transform.SetParent(m_customUI.transform, false);
         Click(g, "UI/Clear");
         Frames(1);
         Assert.Equal(0, m_customUI.transform.childCount);

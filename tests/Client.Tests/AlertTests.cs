@@ -238,6 +238,20 @@ public class AlertTests : IClassFixture<AlertScene>, IDisposable
     }
 
     [Fact]
+    public void UnknownKindWithTextLeavesScreenAsItWas()
+    {
+        var errors = new List<string>();
+        Action<string> old = Debuger.ErrorOutput;
+        Debuger.ErrorOutput = errors.Add;
+        string screen = PlayerLoop.Print();
+        Post(ProtoDef.ShowMessage, Marquee((MarqueeType)99, "x"));
+        Frames(1);
+        Debuger.ErrorOutput = old;
+        Assert.Empty(errors);
+        Assert.Equal(screen, PlayerLoop.Print());
+    }
+
+    [Fact]
     public void RuneTabFollowsOwnTeamTarget()
     {
         Transform tab = Make(f => f.CreateRuneTabPanel(f.panel_0)).transform;

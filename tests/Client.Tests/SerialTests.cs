@@ -155,11 +155,12 @@ public class SerialTests : IClassFixture<SerialFixture>
     }
 
     [Fact]
-    public void RcInputFromKeyboardReachesDeviceWithValidCrcs()
+    public void RcInputFromKeyboardAndMouseBySensitivityReachesDeviceWithValidCrcs()
     {
         Assert.Equal("COM41", SerialPortManager.Instance.CurPortName);
         var input = GameManager.Instance.gameObject.GetComponent<RobotInput>() ?? GameManager.Instance.gameObject.AddComponent<RobotInput>();
         f.Rc.Port.DiscardInBuffer();
+        DataManager.Instance.MouseSensitive = 10;
         PlayerLoop.MoveMouse(0, 0);
         PlayerLoop.RunFrame();
         PlayerLoop.PressKey(KeyCode.A);
@@ -171,8 +172,8 @@ public class SerialTests : IClassFixture<SerialFixture>
         Assert.Equal(new byte[] { 0x5A, 12, 1 }, frame.Take(3));
         Assert.Equal(CRCCheck.GetCRC8(frame, 0, 3), frame[3]);
         Assert.Equal(0x0304, BitConverter.ToUInt16(frame, 4));
-        Assert.Equal(5, BitConverter.ToInt16(frame, 8));
-        Assert.Equal(-3, BitConverter.ToInt16(frame, 10));
+        Assert.Equal(10, BitConverter.ToInt16(frame, 8));
+        Assert.Equal(-6, BitConverter.ToInt16(frame, 10));
         Assert.Equal(1 << 2, BitConverter.ToUInt16(frame, 14));
         Assert.Equal(CRCCheck.GetCRC16(frame, 0, 16), BitConverter.ToUInt16(frame, 16));
     }
