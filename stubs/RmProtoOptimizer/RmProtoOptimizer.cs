@@ -1,7 +1,8 @@
 // Replacement of the outside link codec (own code, same static calls): the encoder packs the queued
 // messages into pieces of at most 350 bytes, the decoder puts the pieces back together and gives out
 // each message whole. A piece holds records [total u16][offset u16][size u16][size bytes]; a message
-// longer than the room left in a piece goes on in the next piece. A lost piece drops its message.
+// longer than the room left in a piece goes on in the next piece. A lost piece drops its message, and
+// so does a message longer than the 350-byte buffer that RedundancyUpLinkThread gives decode_out.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -9,6 +10,7 @@ using System.Runtime.InteropServices;
 public static class RmProtoOptimizer
 {
     public const int MaxPiece = 350;
+    const int MaxOut = 350;          //decode_out 的缓冲区大小 (RedundancyUpLinkThread 的 buf)
     const int RecordHead = 6;
 
     class Codec
@@ -89,7 +91,10 @@ public static class RmProtoOptimizer
                 c.filled += size;
                 if (c.filled == total)
                 {
-                    c.done.Enqueue(c.partial);
+                    if (total <= MaxOut)
+                    {
+                        c.done.Enqueue(c.partial);
+                    }
                     c.partial = null;
                 }
             }
@@ -101,7 +106,7 @@ public static class RmProtoOptimizer
         }
     }
 
-    //写出一条解出的消息到 buf (须容得下该消息), 返回其长度; 没有时返回 0
+    //写出一条解出的消息 (至多 MaxOut 字节) 到 buf, 返回其长度; 没有时返回 0
     public static int rm_proto_optim_decode_out(IntPtr desc, IntPtr buf)
     {
         Codec c = Of(desc);

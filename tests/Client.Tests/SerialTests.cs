@@ -271,9 +271,9 @@ public class SerialTests : IClassFixture<SerialFixture>
             Marshal.Copy(buf, got, 0, n);
             Assert.Equal(custom, got);
 
-            // A 500-byte server transfer goes out in two pieces and comes out whole.
-            var proto = new ClientTransferRobotProto512 { robot_protodata = new byte[512], robot_protodata_len = 500 };
-            for (int i = 0; i < 500; i++) proto.robot_protodata[i] = (byte)(i * 7);
+            // A 350-byte server transfer (the most that the codec gives out) goes out in two pieces and comes out whole.
+            var proto = new ClientTransferRobotProto512 { robot_protodata = new byte[512], robot_protodata_len = 350 };
+            for (int i = 0; i < 350; i++) proto.robot_protodata[i] = (byte)(i * 7);
             ThreadPool.RedundancyDownLinkLoop.PostEvent(new RecvProtoEvent(ProtoDef.ClientTransferRobotProto512) { proto = proto });
             for (int i = 0; i < 2; i++)
             {
@@ -284,8 +284,8 @@ public class SerialTests : IClassFixture<SerialFixture>
             n = RmProtoOptimizer.rm_proto_optim_decode_out(desc, buf);
             got = new byte[n];
             Marshal.Copy(buf, got, 0, n);
-            Assert.Equal(proto.robot_protodata.Take(500), got);
-            WaitFor(() => data.vtm_down_speed > 500, 2500);
+            Assert.Equal(proto.robot_protodata.Take(350), got);
+            WaitFor(() => data.vtm_down_speed > 350, 2500);
         }
         finally
         {
@@ -319,6 +319,43 @@ public class SerialTests : IClassFixture<SerialFixture>
         }
         finally
         {
+            UINetManager.Instance.Close();
+            listener.Stop();
+        }
+    }
+
+    [Fact]
+    public void UplinkDropsMessageOver350BytesAndSendsTheNext()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var log = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        Action<string> oldLog = Debuger.LogOutput;
+        Debuger.LogOutput = log.Enqueue;
+        try
+        {
+            Assert.True(UINetManager.Instance.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
+            NetworkStream server = listener.AcceptTcpClient().GetStream();
+            IntPtr desc = RmProtoOptimizer.rm_proto_optim_encode_init(), buf = Marshal.AllocHGlobal(350);
+            foreach (int len in new[] { 400, 40 })
+            {
+                RmProtoOptimizer.rm_proto_optim_encode_in(desc, new byte[len], (ushort)len, 0);
+                int n;
+                while ((n = RmProtoOptimizer.rm_proto_optim_encode_out(desc, buf, 0)) > 0)
+                {
+                    byte[] piece = new byte[n];
+                    Marshal.Copy(buf, piece, 0, n);
+                    VtmSend(f.Vtm.Port, Video2019ProtoIDConvertor.CUSTOM_DATA, piece);
+                }
+            }
+            ProtoHeader header;
+            byte[] body = NetManager.ReadFrame(server, out header);
+            Assert.Equal(40, ((ClientTransferRobotProto64)NetManager.Decode(header, body).proto).robot_protodata_len);
+            Assert.DoesNotContain(log, l => l.Contains("RedundancyUpLinkThread"));
+        }
+        finally
+        {
+            Debuger.LogOutput = oldLog;
             UINetManager.Instance.Close();
             listener.Stop();
         }
