@@ -322,7 +322,8 @@ public class Pty : IDisposable
         {
             if (!socat.HasExited) kill(socat.Id, 15);
             socat.WaitForExit();
-            Port.Dispose();
+            //等发送循环写完这一帧 (它在 lock (port) 里写) 再关; 写到一半时关, 那次 Write 永不返回, Dispose 又等它的锁
+            lock (Port) Port.Dispose();
         }
         catch { }
     }
