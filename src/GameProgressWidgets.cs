@@ -42,7 +42,8 @@ public class GameProgressWidgets : MonoBehaviour
             }
             hud.Clear();
         }
-        if (tabItem != null)
+        // Tab 面板在创建的下一帧才隐藏, 让它的 Start 先运行 (创建两方的远程兑换次数)
+        else if (tabItem != null)
         {
             tabItem.SetActive(Input.GetKey(KeyCode.Tab));
         }

@@ -19,7 +19,8 @@ public class RemoteExchangeOnTab : MonoBehaviour
         team = _team;
     }
 
-    void Start()
+    // 从创建起就计数, Tab 面板还没显示过时也是
+    void Awake()
     {
         count.text = num.ToString();
         notifier = new Notifier(ThreadPool.MainLoop);

@@ -404,6 +404,7 @@ public class HudTests : IDisposable
         Robot(1, 2, 300, 400);
         Scene();
         var tab = m_factory.panel_1.Find("TabItem(Clone)").GetComponent<TabItem>();
+        PlayerLoop.RunFrame();
         Assert.False(tab.gameObject.activeSelf);
 
         PlayerLoop.HoldKey(KeyCode.Tab, true);
@@ -419,6 +420,19 @@ public class HudTests : IDisposable
         PlayerLoop.RunFrames(2);
         PlayerLoop.HoldKey(KeyCode.Tab, false);
         Assert.Equal(3, tab.red_robotGrid.childCount);
+    }
+
+    [Fact]
+    public void RemoteExchangeBeforeTabIsFirstHeldIsCounted()
+    {
+        Scene();
+        PlayerLoop.RunFrame();
+        ThreadPool.MainLoop.SendEvent(new ExchangeResultNotifyEvent { robotid = 104, exchangeItem = 4, result = 1 });
+        PlayerLoop.HoldKey(KeyCode.Tab, true);
+        PlayerLoop.RunFrames(2);
+        PlayerLoop.HoldKey(KeyCode.Tab, false);
+        var tab = m_factory.panel_1.Find("TabItem(Clone)");
+        Assert.Equal("1", At<Text>(tab, "ExchangeCount/Blue/RemotExchangeTip(Clone)/Count").text);
     }
 
     [Fact]
