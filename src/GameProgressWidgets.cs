@@ -42,8 +42,7 @@ public class GameProgressWidgets : MonoBehaviour
             }
             hud.Clear();
         }
-        // Tab 面板在创建的下一帧才隐藏, 让它的 Start 先运行 (创建两方的远程兑换次数)
-        else if (tabItem != null)
+        if (tabItem != null)
         {
             tabItem.SetActive(Input.GetKey(KeyCode.Tab));
         }

@@ -26,7 +26,7 @@ public class TabItem : MonoBehaviour
 
     Notifier notifier;
 
-    void Start()
+    void Awake()
     {
         var _red_valueTip = transform.Find("ExchangeCount/Red");
         var _blue_valueTip = transform.Find("ExchangeCount/Blue");

@@ -404,7 +404,6 @@ public class HudTests : IDisposable
         Robot(1, 2, 300, 400);
         Scene();
         var tab = m_factory.panel_1.Find("TabItem(Clone)").GetComponent<TabItem>();
-        PlayerLoop.RunFrame();
         Assert.False(tab.gameObject.activeSelf);
 
         PlayerLoop.HoldKey(KeyCode.Tab, true);
@@ -426,7 +425,6 @@ public class HudTests : IDisposable
     public void RemoteExchangeBeforeTabIsFirstHeldIsCounted()
     {
         Scene();
-        PlayerLoop.RunFrame();
         ThreadPool.MainLoop.SendEvent(new ExchangeResultNotifyEvent { robotid = 104, exchangeItem = 4, result = 1 });
         PlayerLoop.HoldKey(KeyCode.Tab, true);
         PlayerLoop.RunFrames(2);
