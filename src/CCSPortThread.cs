@@ -649,7 +649,7 @@ public class CCSPortThread : WorkerThread
         header.cmd_type.Encrypt_Type = 0;
 
         header.cmd_set_id = new BRIREREL_PRO_CMD_T();//命令帧
-        header.cmd_set_id.Cmd_Set = 9;
+        header.cmd_set_id.Cmd_Set = cmd_set;
         header.cmd_set_id.Cmd_Id = cmdid;
 
         header.seqnum = seq;

@@ -98,8 +98,8 @@ public class EventLoop
             {
                 Debuger.LogError(DebugLogEnum.GAMESERVICE,"事件ID : " + ev.id);
             }
-            Debuger.LogError(DebugLogEnum.GAMESERVICE,"错误原因 : " + e.InnerException.Message);
-            Debuger.LogError(DebugLogEnum.GAMESERVICE,e.InnerException.StackTrace);
+            Debuger.LogError(DebugLogEnum.GAMESERVICE,"错误原因 : " + (e.InnerException ?? e).Message);
+            Debuger.LogError(DebugLogEnum.GAMESERVICE,(e.InnerException ?? e).StackTrace);
         }
     }
 
@@ -117,7 +117,10 @@ public class EventLoop
     }
     public void ClearEventQueue()
     {
-        queEvent.Clear();
+        lock (m_lock)
+        {
+            queEvent.Clear();
+        }
     }
 
     /// <summary>

@@ -27,14 +27,14 @@ public class RedundancyDownLinkThread : WorkerThread
         Debuger.Log(DebugLogEnum.GAMESERVICE, "RedundancyDownLinkThread Thread Start");
         notifier = new Notifier(ThreadPool.RedundancyDownLinkLoop);
         var thisLoop = ThreadPool.RedundancyDownLinkLoop;
-        thisLoop.AddEvent((int)LocalNetEventID.REDU_DOWN_PROTO_REQ, new Action<RedundancyDownLinkEvent>(OnRedundancyDownLink));
-        // These handlers go on m_loop, the loop given to the constructor. The request handler
-        // above goes on RedundancyDownLinkLoop. Both feed the same encoder.
-        m_loop.AddEvent(ProtoDef.ClientTransferRobotProto32, new Action<RecvProtoEvent>(ClientTransferRobotProto));
-        m_loop.AddEvent(ProtoDef.ClientTransferRobotProto64, new Action<RecvProtoEvent>(ClientTransferRobotProto));
-        m_loop.AddEvent(ProtoDef.ClientTransferRobotProto128, new Action<RecvProtoEvent>(ClientTransferRobotProto));
-        m_loop.AddEvent(ProtoDef.ClientTransferRobotProto256, new Action<RecvProtoEvent>(ClientTransferRobotProto));
-        m_loop.AddEvent(ProtoDef.ClientTransferRobotProto512, new Action<RecvProtoEvent>(ClientTransferRobotProto));
+        notifier.AddEvent((int)LocalNetEventID.REDU_DOWN_PROTO_REQ, new Action<RedundancyDownLinkEvent>(OnRedundancyDownLink));
+        // These handlers go on the same loop, RedundancyDownLinkLoop, which this thread is built
+        // with; all go through the notifier so OnDestroy takes them off. Both feed the same encoder.
+        notifier.AddEvent(ProtoDef.ClientTransferRobotProto32, new Action<RecvProtoEvent>(ClientTransferRobotProto));
+        notifier.AddEvent(ProtoDef.ClientTransferRobotProto64, new Action<RecvProtoEvent>(ClientTransferRobotProto));
+        notifier.AddEvent(ProtoDef.ClientTransferRobotProto128, new Action<RecvProtoEvent>(ClientTransferRobotProto));
+        notifier.AddEvent(ProtoDef.ClientTransferRobotProto256, new Action<RecvProtoEvent>(ClientTransferRobotProto));
+        notifier.AddEvent(ProtoDef.ClientTransferRobotProto512, new Action<RecvProtoEvent>(ClientTransferRobotProto));
 
         desc = RmProtoOptimizer.rm_proto_optim_encode_init();
         buf = Marshal.AllocHGlobal(350 * Marshal.SizeOf(typeof(byte)));
@@ -121,6 +121,7 @@ public class RedundancyDownLinkThread : WorkerThread
         {
             notifier.Clear();
         }
+        Marshal.FreeHGlobal(buf);
     }
 
 

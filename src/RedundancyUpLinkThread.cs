@@ -26,7 +26,7 @@ public class RedundancyUpLinkThread : WorkerThread
         Debuger.Log(DebugLogEnum.GAMESERVICE, "RedundancyUpLinkThread Thread Start");
         notifier = new Notifier(ThreadPool.RedundancyUpLinkLoop);
         var thisLoop = ThreadPool.RedundancyUpLinkLoop;
-        thisLoop.AddEvent((int)LocalNetEventID.REDU_UP_PROTO_REQ, new Action<RedundancyUpLinkEvent>(OnRedundancyUpLink));
+        notifier.AddEvent((int)LocalNetEventID.REDU_UP_PROTO_REQ, new Action<RedundancyUpLinkEvent>(OnRedundancyUpLink));
 
         desc = RmProtoOptimizer.rm_proto_optim_encode_init();
         buf = Marshal.AllocHGlobal(350 * Marshal.SizeOf(typeof(byte)));
@@ -151,5 +151,6 @@ public class RedundancyUpLinkThread : WorkerThread
         {
             notifier.Clear();
         }
+        Marshal.FreeHGlobal(buf);
     }
 }

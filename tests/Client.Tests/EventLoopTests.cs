@@ -24,6 +24,25 @@ public class EventLoopTests
     }
 
     [Fact]
+    public void HandlerThatCannotTakeTheEventIsLoggedAndTheLoopGoesOn()
+    {
+        var loop = new EventLoop();
+        var errors = new System.Collections.Generic.List<string>();
+        Action<string> old = Debuger.ErrorOutput;
+        Debuger.ErrorOutput = errors.Add;
+        loop.AddEvent(326, new Action<RecvProtoEvent>(e => { }));
+        try
+        {
+            loop.SendEvent(new PingEvent());
+        }
+        finally
+        {
+            Debuger.ErrorOutput = old;
+        }
+        Assert.Contains("[GAMESERVICE] ERROR 事件ID : 326", errors);
+    }
+
+    [Fact]
     public void ClearRemovesOnlyItsOwnRegistrations()
     {
         var loop = new EventLoop();
