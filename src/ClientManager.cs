@@ -63,8 +63,8 @@ public class ClientManager : MonoBehaviour
         try
         {
             string recordRecord = Path.Combine(Application.streamingAssetsPath, "Config/Record.txt");
-            // A missing file means 0. A file that does not parse leaves IsRecordVideo unchanged,
-            // because the exception is swallowed.
+            // A missing file means 0. A file that does not parse leaves IsRecordVideo unchanged;
+            // the exception is logged.
             if (File.Exists(recordRecord))
             {
                 string configData = File.ReadAllText(recordRecord);
@@ -78,6 +78,7 @@ public class ClientManager : MonoBehaviour
         }
         catch (System.Exception e)
         {
+            Debuger.Log(DebugLogEnum.GAMESERVICE, e.Message);
         }
 
 

@@ -73,7 +73,8 @@ public class RMVideoRecoder : MonoBehaviour
 
     public IEnumerator StopRecordingDelay()
     {
-        // Counts 5 s of scaled frame time so the end of the match is still captured.
+        // Counts 5 s of scaled frame time so the end of the match is still captured. A progress
+        // that has left End by then has started its own recording, which is kept.
         float i = 0;
         while (i < 5)
         {
@@ -81,7 +82,7 @@ public class RMVideoRecoder : MonoBehaviour
             yield return 0;
         }
 
-        if (RmRecorder.Instance.IsRecording() == 1)
+        if (RmRecorder.Instance.IsRecording() == 1 && progress == (int)GameStatus.End)
         {
             Debuger.Log(DebugLogEnum.RECORD, $"fuc:StopRecordingDelay 录屏中，停止录屏");
             RmRecorder.Instance.StopRecord();
@@ -100,6 +101,10 @@ public class RMVideoRecoder : MonoBehaviour
     private void OnDestroy()
     {
         StopRecording();
+        if (notifier != null)
+        {
+            notifier.Clear();
+        }
     }
 
     #region 录屏逻辑

@@ -173,6 +173,7 @@ public class RmRecorder : MonoSingleton<RmRecorder>
             if (targetCamera == null)
             {
                 Debuger.Error(DebugLogEnum.GAMESERVICE, "targetCamera is null");
+                isRecording = 0;
                 return;
             }
 
@@ -204,6 +205,7 @@ public class RmRecorder : MonoSingleton<RmRecorder>
         }
         catch (Exception ex)
         {
+            isRecording = 0;
             Debuger.Log(DebugLogEnum.RECORD, "还没开始录制就炸了，气人");
             Debuger.Log(DebugLogEnum.RECORD, ex.Message);
             Debuger.Log(DebugLogEnum.RECORD, ex.StackTrace);
@@ -248,6 +250,10 @@ public class RmRecorder : MonoSingleton<RmRecorder>
 
                     return req.done;
                 });
+                if (isRecording != 1)
+                {
+                    yield break;
+                }
 
                 //获取RGB数据
                 if (!req.hasError) req.GetData<byte>().CopyTo(pixelBuffer);
@@ -264,7 +270,7 @@ public class RmRecorder : MonoSingleton<RmRecorder>
                 }
 
                 //60FPS以上帧数
-                while (frame_timer > FPS30DELTATIME)
+                while (frame_timer > FPS30DELTATIME && isRecording == 1)
                 {
                     ffmpeg_writer_FeedIMG(pixelBuffer);
                     frame_timer -= FPS30DELTATIME;
@@ -295,7 +301,7 @@ public class RmRecorder : MonoSingleton<RmRecorder>
                 }
 
                 //60FPS以上帧数
-                while (frame_timer > FPS30DELTATIME)
+                while (frame_timer > FPS30DELTATIME && isRecording == 1)
                 {
                     ffmpeg_writer_FeedIMG(pixelBuffer);
                     frame_timer -= FPS30DELTATIME;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -11,7 +12,7 @@ public class RecordCollection { }
 
 /// <summary>
 /// "Main Camera" with RmRecorder (targetCamera set) and RMVideoRecoder, as the scene has them; kept for
-/// the whole class because RMVideoRecoder's handlers stay on MainLoop.
+/// the whole class.
 /// </summary>
 public class RecordScene : IDisposable
 {
@@ -130,9 +131,29 @@ public class RecordTests : IClassFixture<RecordScene>, IDisposable
         Sync(GameStatus.Prepare);
         Frames(40);
         Assert.Equal(1, Recording);
+        var log = new List<string>();
+        Action<string> old = Debuger.LogOutput;
+        Debuger.LogOutput = log.Add;
         m_data.LoginStatus = 0;
-        Frames(1);
+        Frames(3);
+        Debuger.LogOutput = old;
         Assert.Equal(0, Recording);
+        // No frame reaches the writer once it is released.
+        Assert.DoesNotContain(log, l => l.Contains("not written"));
+    }
+
+    [Fact]
+    public void DestroyedRecorderNoLongerFollowsProgress()
+    {
+        var other = new GameObject("Other Camera").AddComponent<RMVideoRecoder>();
+        PlayerLoop.RunFrame();
+        PlayerLoop.DestroyNow(other.gameObject);
+        var log = new List<string>();
+        Action<string> old = Debuger.LogOutput;
+        Debuger.LogOutput = log.Add;
+        Progress(GameStatus.Prepare);
+        Debuger.LogOutput = old;
+        Assert.Single(log, l => l.Contains("OnCurGameProgress progress:2"));
     }
 
     [Fact]
