@@ -113,8 +113,8 @@ public class BattleMessage: MonoBehaviour {
 
         UIElementInit();
         InitModuleOfflineFlag();
-        messageQueue = new Queue<Text>(QueueSize);
-        strQueue = new Queue<string>(QueueSize);
+        messageQueue ??= new Queue<Text>(QueueSize);
+        strQueue ??= new Queue<string>(QueueSize);
         ClearMessage();
         overheat_timer = TipFixTime;
         overpower_timer = TipFixTime;
@@ -189,6 +189,7 @@ public class BattleMessage: MonoBehaviour {
         {
             Destroy(messageQueue.Dequeue().gameObject);
         }
+        strQueue.Clear();
     }
 
 

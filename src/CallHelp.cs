@@ -185,6 +185,7 @@ public class CallHelp : MonoBehaviour
         else if(iscooling == 0 && !isfiring)
         {
             tip.text = string.Format("冷却状态已解除");
+            bg.sprite = Able;
             cancallhelp = true;
             tip2.text = string.Format("按\"H\"召唤空中支援");
             tip2.color = Color.white;

@@ -271,6 +271,12 @@ public class HeroAddBullets : MonoBehaviour
             SetButtonEnable(Add100, false);
             return;
         }
+        SetButtonEnable(Add5, false);
+        SetButtonEnable(Add10, false);
+        SetButtonEnable(Add20, false);
+        SetButtonEnable(Add30, false);
+        SetButtonEnable(Add50, false);
+        SetButtonEnable(Add100, false);
     }
 
     void SendGMOrder(string order, params object[] args)

@@ -53,10 +53,9 @@ public class ModuleInfo : MonoBehaviour
             return;
         }
         updateTimeSpan = 0;
-        // Only a change in lamp or armor count triggers a rebuild; other module counts are read
-        // only when building. lamps and armors are non-null here because OnEnable always builds
-        // them.
-        if (lamps.Length != data.rdata.robotModule.bloodNum || armors.Length != data.rdata.robotModule.strikeNum)
+        // Only a change in lamp or armor count, or modules destroyed while offline, triggers a
+        // rebuild; other module counts are read only when building.
+        if (lamps == null || lamps.Length != data.rdata.robotModule.bloodNum || armors.Length != data.rdata.robotModule.strikeNum)
         {
             CreateModule();
         }
@@ -207,11 +206,14 @@ public class ModuleInfo : MonoBehaviour
         if (cap != null) cap.DoDestroy();
         if (maincontrol != null) maincontrol.DoDestroy();
         if (pm != null) pm.DoDestroy();
+        uwb = rfid = r_camera = cap = maincontrol = pm = null;
+        lamps = armors = shooters = null;
     }
     
     void DestroyDartModule()
     {
         if (dart != null) dart.DoDestroy();
+        dart = null;
     }
 
     /// <summary>

@@ -125,12 +125,13 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 	private void OnRightClieckMap(RightClieckMapEvent ev)
 	{
 		// Only one robot mark shows at a time, so every icon except the one just clicked clears
-		// its highlight, text and marker.
+		// its highlight, pick, text and marker.
 		if (ev.robotid != this.m_id)
 		{
 			this.mapSecletBG.sprite = SpriteManager.Get("Transparent");
 			this.curText = "";
 			this.markerItemBG.sprite = SpriteManager.Get("Transparent");
+			this.isSelected = false;
 		}
 	}
 
@@ -345,6 +346,7 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 			// Hiding the map drops any highlight and the picked recipients, so a selection does
 			// not survive until the map opens again.
 			this.mapSecletBG.sprite = SpriteManager.Get("Transparent");
+			this.isSelected = false;
 			if (MapMarkData.Instance.GetOwnSideCount() != 0)
 			{
 				MapMarkData.Instance.ClearOwnSide();
@@ -387,13 +389,15 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 		}
 		if (this.showmarker && this.lasttime > 0f)
 		{
-			// Counts down in seconds of frame time. At zero the marker and its text are cleared.
+			// Counts down in seconds of frame time. At zero the marker, its text and the letter
+			// mode are cleared.
 			this.lasttime -= Time.deltaTime;
 			if (this.lasttime <= 0f)
 			{
 				this.showmarker = false;
 				this.lasttime = 0f;
 				this.curText = "";
+				this.mode = MarkMapMode.Flag;
 				this.CustomText.text = "";
 				this.markerItemBG.sprite = SpriteManager.Get("Transparent");
 			}

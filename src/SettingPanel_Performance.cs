@@ -495,8 +495,8 @@ public class SettingPanel_Performance : MonoBehaviour
                 DisableDropDown(this.Shoot1);
                 DisableDropDown(this.Shoot2);
             }
-            // Re-enabling only restores interactivity and colours. The options stay 不可设置 until the
-            // next SetPerformance call.
+            // Re-enabling restores interactivity and colours, then rebuilds the options from current
+            // data as OnEnable does.
             if (!m_active && m_data.LoginStatus == 1)
             {
                 m_active = true;
@@ -506,6 +506,8 @@ public class SettingPanel_Performance : MonoBehaviour
                 this.Chassis.interactable = true;
                 this.Shoot1.interactable = true;
                 this.Shoot2.interactable = true;
+                InitDropDown();
+                SetPerformance();
             }
         }
         else

@@ -88,6 +88,7 @@ public class TopRoundItem : MonoBehaviour
         else
         {
             this.time.text = "--:--";
+            this.time.fontSize = 44;
             this.time.color = normalColor;
         }
     }

@@ -145,9 +145,12 @@ public class TransAlpha : MonoBehaviour
 
     public void SetFullAlpha()
     {
-        Color c = component.color;
-        c.a = 1;
-        component.color = c;
+        if (component != null)
+        {
+            Color c = component.color;
+            c.a = 1;
+            component.color = c;
+        }
 
         Debuger.Log(DebugLogEnum.GAMESERVICE, "SetFullAlpha", this.gameObject.name);
     }

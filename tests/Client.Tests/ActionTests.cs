@@ -255,7 +255,7 @@ public class ActionTests : IDisposable
     [Fact]
     public void PerformanceChoiceSendsRequestWithBase64Text()
     {
-        Dropdown chassis = PerformancePanel(out _, 3);
+        Dropdown chassis = PerformancePanel(out GameObject g, 3);
         Assert.Equal(1, chassis.value);
         Assert.Equal(5, chassis.options.Count);
         Assert.Null(PlayerLoop.Drop(PathOf(chassis.transform), 2));
@@ -263,6 +263,13 @@ public class ActionTests : IDisposable
         Assert.Equal(3, req.clientid);
         Assert.Equal("功率优先", UserIDConvertor.GetGB2312FromBase64(req.性能类型));
         Assert.Equal("步兵", UserIDConvertor.GetGB2312FromBase64(req.目标类型));
+        // Logged out and in again, the choices come back from the robot's data; no extra shooter, no Shoot2.
+        m_data.LoginStatus = 0;
+        Frames(1);
+        m_data.LoginStatus = 1;
+        Frames(1);
+        Assert.Equal((5, 1, true), (chassis.options.Count, chassis.value, chassis.interactable));
+        Assert.False(Find(g, "Performance/Shoot2Op").GetComponent<Dropdown>().interactable);
     }
 
     [Fact]

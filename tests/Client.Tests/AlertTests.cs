@@ -186,6 +186,12 @@ public class AlertTests : IClassFixture<AlertScene>, IDisposable
         for (int i = 1; i <= 6; i++) Post(ProtoDef.RobotResurgenceNotify, new RobotResurgenceNotify { robotId = (byte)i });
         Frames(1);
         Assert.Equal(Enumerable.Range(2, 5).Select(i => $"我方{i}号机器人已复活"), Lines(feed));
+        // Shown again, the panel starts empty.
+        feed.SetActive(false);
+        feed.SetActive(true);
+        Post(ProtoDef.RobotResurgenceNotify, new RobotResurgenceNotify { robotId = 1 });
+        Frames(1);
+        Assert.Equal(new[] { "我方1号机器人已复活" }, Lines(feed));
     }
 
     [Fact]
@@ -340,6 +346,34 @@ public class AlertTests : IClassFixture<AlertScene>, IDisposable
             Assert.Equal("104 1", $"{sent.enemy_id} {sent.isSendAll}");
             Assert.Equal("Transparent", Sprite(PlayerLoop.FindPath(Map + "/B3/Marker").transform));
             Assert.Equal(new[] { "成功向全队发送机器人标记信息" }, Middle());
+            // The sent mark dropped the pick, so a click picks R1 again.
+            Assert.Null(PlayerLoop.Click(Map + "/R1"));
+            Assert.Equal("RedOwn", Sprite(PlayerLoop.FindPath(Map + "/R1/Select").transform));
+        }
+        finally
+        {
+            UINetManager.Instance.Close();
+            server.Stop();
+        }
+    }
+
+    [Fact]
+    public void LetterMarkCarriesItsLetterAndAfterItExpiresAFlagIsSent()
+    {
+        var server = new TcpListener(IPAddress.Loopback, 0);
+        try
+        {
+            NetworkStream s = OpenMap(server);
+            s.ReadTimeout = 5000;
+            Assert.Null(PlayerLoop.Hover(Map + "/B3"));
+            PlayerLoop.PressKey(KeyCode.K);
+            Frames(1);
+            Assert.Null(PlayerLoop.Click(Map + "/B3", true));
+            MapClickInfoNotify sent = Sent(s);
+            Assert.Equal((MarkMapMode.Other, (byte)'K'), ((MarkMapMode)sent.mode, sent.ascii));
+            Frames((int)(10.1f / PlayerLoop.FrameTime));
+            Assert.Null(PlayerLoop.Click(Map + "/B3", true));
+            Assert.Equal(MarkMapMode.Flag, (MarkMapMode)Sent(s).mode);
         }
         finally
         {

@@ -277,6 +277,13 @@ public class HudTests : IDisposable
         Assert.Equal(720, sundry.background.rectTransform.sizeDelta.y);
         Transform armor2 = sundry.modules.transform.GetChild(2);
         Assert.Equal(("sundry_offline", LanguageManager.GetString("Module_Armor") + "2"), (armor2.GetComponent<Image>().sprite.name, armor2.GetComponentInChildren<Text>().text));
+        // Offline the modules go; back online with the same counts they are built again.
+        m_data.rdata.robotStatus.connState = false;
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(0, sundry.modules.transform.childCount);
+        m_data.rdata.robotStatus.connState = true;
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(8, sundry.modules.transform.childCount);
     }
 
     [Fact]
