@@ -151,14 +151,14 @@ public class BattleMessage: MonoBehaviour {
         // The clone starts inactive because the template is inactive. Reparenting it to this
         // object puts it last among the children, so new messages appear at the bottom of the
         // layout.
-        GameObject buttonClone = Instantiate(TemplateTextBattleMessageItem, TemplateTextBattleMessageItem.transform);
-        Text textClone = buttonClone.GetComponent<Text>();
+        GameObject messageClone = Instantiate(TemplateTextBattleMessageItem, TemplateTextBattleMessageItem.transform);
+        Text textClone = messageClone.GetComponent<Text>();
         textClone.text = message;
         // Every MessageColorType must have an entry in ColorDict, otherwise this indexer throws.
         textClone.color = ColorDict[colorType];
         textClone.transform.SetParent(this.transform);
         textClone.gameObject.SetActive(true);
-        Outline outline = buttonClone.GetComponent<Outline>();
+        Outline outline = messageClone.GetComponent<Outline>();
         // The outline uses the text's own hue at 0.15 alpha. White messages keep the template's
         // outline color.
         if (colorType != MessageColorType.White)
@@ -699,29 +699,29 @@ public class BattleMessage: MonoBehaviour {
                     break;
                 }
             case MarqueeType.S0_ClientExchangeItemResult: {
-                    // Despite its name, this field is used as a robot id: its team comes from
-                    // GetTeamByRobotId, and its number is shown as id % 100, e.g. 103 shows 3.
-                    int teamId = int.Parse(sArray[0]);
+                    // The first field is a robot id: its team comes from GetTeamByRobotId, and its
+                    // number is shown as id % 100, e.g. 103 shows 3.
+                    int robotId = int.Parse(sArray[0]);
                     int itemType = int.Parse(sArray[1]);
                     int res = int.Parse(sArray[2]);
                     ExchangeResultNotifyEvent exchangeEvent = new ExchangeResultNotifyEvent();
-                    exchangeEvent.robotid = teamId;
+                    exchangeEvent.robotid = robotId;
                     exchangeEvent.exchangeItem = itemType;
                     exchangeEvent.result = res;
                     // The result event is forwarded for every team and outcome. Only the text
                     // below is limited to the client's own successful exchanges.
                     notifier.SendEvent(exchangeEvent);
-                    if (Utility.GetTeamByRobotId(teamId) == data.ClientTeamID &&res==(int)ExchangeResult.Success && itemType == (int)ClientExchangeItemEnum.RemoteHeal)
+                    if (Utility.GetTeamByRobotId(robotId) == data.ClientTeamID &&res==(int)ExchangeResult.Success && itemType == (int)ClientExchangeItemEnum.RemoteHeal)
                     {
-                        AppendMessage($"我方{teamId%100}号机器人远程兑换 60% 血量已生效",MessageColorType.Green);
+                        AppendMessage($"我方{robotId%100}号机器人远程兑换 60% 血量已生效",MessageColorType.Green);
                     }
-                    else if(Utility.GetTeamByRobotId(teamId) == data.ClientTeamID && res == (int)ExchangeResult.Success && itemType == (int)ClientExchangeItemEnum.SmallBulletPackage)
+                    else if(Utility.GetTeamByRobotId(robotId) == data.ClientTeamID && res == (int)ExchangeResult.Success && itemType == (int)ClientExchangeItemEnum.SmallBulletPackage)
                     {
-                        AppendMessage($"我方{teamId%100}号机器人远程兑换 17mm 弹丸已生效", MessageColorType.Green);
+                        AppendMessage($"我方{robotId%100}号机器人远程兑换 17mm 弹丸已生效", MessageColorType.Green);
                     }
-                    else if (Utility.GetTeamByRobotId(teamId) == data.ClientTeamID && res == (int)ExchangeResult.Success && itemType == (int)ClientExchangeItemEnum.BigBulletPackage)
+                    else if (Utility.GetTeamByRobotId(robotId) == data.ClientTeamID && res == (int)ExchangeResult.Success && itemType == (int)ClientExchangeItemEnum.BigBulletPackage)
                     {
-                        AppendMessage($"我方{teamId % 100}机器人远程兑换 42mm 弹丸已生效", MessageColorType.Green);
+                        AppendMessage($"我方{robotId % 100}机器人远程兑换 42mm 弹丸已生效", MessageColorType.Green);
                     }
                     break;
                 }
@@ -964,10 +964,10 @@ public class BattleMessage: MonoBehaviour {
 
     /// <summary>
     /// result is the module's current online state, and check is true when its bit is clear (last
-    /// known offline). pos is the number shown to the player and role is the bit index, so the two
+    /// known offline). pos is the number shown to the player and bit is the bit index, so the two
     /// can differ: a hero's big shooter uses bit 1 but is shown as 1.
     /// </summary>
-    void ProcessShooterModule(bool result, bool check, int pos, int role)
+    void ProcessShooterModule(bool result, bool check, int pos, int bit)
     {
         string message;
 
@@ -975,7 +975,7 @@ public class BattleMessage: MonoBehaviour {
         if (result && check)
         {
             Debuger.Log(DebugLogEnum.GAMESERVICE, $"机器人射速模块{pos}上线前：" + ShooterModuleFlag);
-            ShooterModuleFlag |= (byte)(1 << role);
+            ShooterModuleFlag |= (byte)(1 << bit);
             Debuger.Log(DebugLogEnum.GAMESERVICE, $"机器人射速模块{pos}上线后：" + ShooterModuleFlag);
             message = $"机器人射速模块{pos}恢复连接";
             AppendMessage(message, MessageColorType.Green);
@@ -983,9 +983,9 @@ public class BattleMessage: MonoBehaviour {
         else if (!result && !check)
         {
             Debuger.Log(DebugLogEnum.GAMESERVICE, $"机器人射速模块{pos}离线前：" + ShooterModuleFlag);
-            // Reached only when the bit at role is set, so the subtraction clears exactly that
+            // Reached only when that bit is set, so the subtraction clears exactly that
             // bit.
-            ShooterModuleFlag -= (byte)(1 << role);
+            ShooterModuleFlag -= (byte)(1 << bit);
             Debuger.Log(DebugLogEnum.GAMESERVICE, $"机器人射速模块{pos}离线后：" + ShooterModuleFlag);
             message = $"机器人射速模块{pos}离线";
             AppendMessage(message, MessageColorType.Red);

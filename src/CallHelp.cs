@@ -22,7 +22,7 @@ public class CallHelp : MonoBehaviour
     //冷却时间
     private float CoolingTime;
     //剩余呼叫空中支援次数
-    private int usefultime;
+    private int callsLeft;
     //是否正在发射炮弹
     private bool isfiring;
     //是否处于冷却状态
@@ -69,7 +69,7 @@ public class CallHelp : MonoBehaviour
             {
                 CoolingTime = 0;
             }
-            usefultime = m_data.redAirplaneStatus.countleft;
+            callsLeft = m_data.redAirplaneStatus.countleft;
             isfiring = m_data.redAirplaneStatus.isFire == 1? true : false;
             CallHelp.callHelpCost = m_data.redAirplaneStatus.cfrefreshcost;
             iscooling = m_data.redAirplaneStatus.cooling;
@@ -86,7 +86,7 @@ public class CallHelp : MonoBehaviour
             {
                 CoolingTime = 0;
             }
-            usefultime = m_data.blueAirplaneStatus.countleft;
+            callsLeft = m_data.blueAirplaneStatus.countleft;
             isfiring = m_data.blueAirplaneStatus.isFire == 1? true : false;
             CallHelp.callHelpCost = m_data.blueAirplaneStatus.cfrefreshcost;
             iscooling = m_data.blueAirplaneStatus.cooling;
@@ -155,7 +155,7 @@ public class CallHelp : MonoBehaviour
             tip2.color = Color.white;
             return;
         }
-		else if(usefultime <= 0)
+		else if(callsLeft <= 0)
 		{
 			tip.text = "空中支援机会已耗尽";
 			bg.sprite = Unable;
@@ -164,7 +164,7 @@ public class CallHelp : MonoBehaviour
             tip2.color = Color.white;
             return;
 		}
-		else if(usefultime > 0 && leftShootingTime <= 0 && CoolingTime > 0)
+		else if(callsLeft > 0 && leftShootingTime <= 0 && CoolingTime > 0)
 		{
 			tip.text = string.Format("冷却倒计时 {0}秒", (int)CoolingTime);
             // During cooldown the call costs callHelpCost coins. With fewer coins the prompt turns
@@ -204,7 +204,7 @@ public class CallHelp : MonoBehaviour
 		if (Input.GetKeyDown (KeyCode.H) && !isYPressed 
 		    && !DataManager.Instance.isMiddleMapShow
             && m_data.teamInfos[(int)m_data.ClientTeamID].coinNum >= CallHelp.callHelpCost
-            && (usefultime > 0 && leftShootingTime <= 0)
+            && (callsLeft > 0 && leftShootingTime <= 0)
             && m_data.rdata.robotStatus.joinState && m_data.rdata.robotStatus.connState
             && m_data.rdata.robotStatus.survivalState)
         {

@@ -62,12 +62,12 @@ public class ClientManager : MonoBehaviour
         //检查是否需要录制本地视频文件用于录屏：
         try
         {
-            string recordRecord = Path.Combine(Application.streamingAssetsPath, "Config/Record.txt");
+            string recordConfigPath = Path.Combine(Application.streamingAssetsPath, "Config/Record.txt");
             // A missing file means 0. A file that does not parse leaves IsRecordVideo unchanged;
             // the exception is logged.
-            if (File.Exists(recordRecord))
+            if (File.Exists(recordConfigPath))
             {
-                string configData = File.ReadAllText(recordRecord);
+                string configData = File.ReadAllText(recordConfigPath);
                 m_data.IsRecordVideo = int.Parse(configData);
                 Debuger.Log(DebugLogEnum.GAMESERVICE, string.Format("录屏选项为 {0}", m_data.IsRecordVideo));
             }

@@ -115,8 +115,8 @@ public class ExchangePanel2023 : MonoBehaviour
         // and that position is the index sent with StartExchange.
         for (int i = 0; i < 5; i++)
         {
-            var tr = GameObject.Instantiate(obj_prefab, difficulty_grid_ob.transform, false);
-            choose_items.Add(tr.GetComponent<DifficultySelectionItem>());
+            var item = GameObject.Instantiate(obj_prefab, difficulty_grid_ob.transform, false);
+            choose_items.Add(item.GetComponent<DifficultySelectionItem>());
         }
         choose_items[0].SetData(0, "零级", 75, 100, 575);
         choose_items[1].SetData(1, "一级", 100, 125, 750);

@@ -21,7 +21,7 @@ public class GamePrepItem : MonoBehaviour
     public Color colorRed;
     public ClientDataManager data;
 
-    private float pauseTiming;
+    private float selfCheckTime;
     void Start()
     {
         data = ClientDataManager.Instance;
@@ -29,7 +29,7 @@ public class GamePrepItem : MonoBehaviour
         // game time instead of from zero.
         if(data.GameProgressStatus == 3)
         {
-            pauseTiming = data.GamePassTime;
+            selfCheckTime = data.GamePassTime;
         }
     }
 
@@ -60,7 +60,7 @@ public class GamePrepItem : MonoBehaviour
             {
                 // Local time advances only while the check is unpaused. While it is paused, it is
                 // resynced from GamePassTime.
-                pauseTiming += Time.deltaTime;
+                selfCheckTime += Time.deltaTime;
                 UpdateSelfCheck();
             }
         }
@@ -119,7 +119,7 @@ public class GamePrepItem : MonoBehaviour
 
         background.sprite = SpriteManager.Get("gamestatus_cyan");
         // The bar fills over 15 seconds, so 6 s gives 0.4.
-        blueTopItem.fillAmount = pauseTiming / 15f;
+        blueTopItem.fillAmount = selfCheckTime / 15f;
         title.text = "";
         label.text = LanguageManager.GetString("Message_SelfCheckStage");
         tips.text = LanguageManager.GetString("Message_DontRush");
@@ -138,8 +138,8 @@ public class GamePrepItem : MonoBehaviour
             yellowItem.SetActive(true);
         }
         background.sprite = SpriteManager.Get("gamestatus_yellow");
-        pauseTiming = data.GamePassTime;
-        yellowTopItem.fillAmount = pauseTiming / 15f;
+        selfCheckTime = data.GamePassTime;
+        yellowTopItem.fillAmount = selfCheckTime / 15f;
         title.text = "";
         label.text = LanguageManager.GetString("Message_SelfCheckStage");
         tips.text = LanguageManager.GetString("Message_PleasePatient");

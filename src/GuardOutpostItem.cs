@@ -116,18 +116,18 @@ public class GuardOutpostItem : MonoBehaviour
         {
             return;
         }
-        bool joinState = false;
+        bool notJoined = false;
         // For 7 and 107, a robot that has not joined shows "-" instead of a count.
         if ((robotId == 7 || robotId == 107) && !data.robotsData[robotId].robotStatus.joinState)
         {
-            joinState = true;
+            notJoined = true;
         }
         int num = data.robotsData[robotId].small_shooter1_left_sum;
         // Negative counts are shown as 0.
-        bullet.text = joinState ? "-" : "" + (num > 0 ? num : 0);
+        bullet.text = notJoined ? "-" : "" + (num > 0 ? num : 0);
         // The icon is dimmed when bulletSum reaches 500, when the robot is dead or has not joined,
         // or when no ammunition is left.
-        if (data.robotsData[robotId].bulletSum >= 500 || !data.robotsData[robotId].robotStatus.survivalState|| joinState || num <= 0)
+        if (data.robotsData[robotId].bulletSum >= 500 || !data.robotsData[robotId].robotStatus.survivalState|| notJoined || num <= 0)
         {
             bullet.color = Color.gray;
             bulletImg.sprite = SpriteManager.Get("wingman_bullet_dark");

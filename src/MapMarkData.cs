@@ -46,16 +46,16 @@ public class MapMarkData
     /// <summary>
     /// index is a position in insertion order from 0 to GetOwnSideCount()-1. Other values throw.
     /// </summary>
-    public int GetIndex(int index)
+    public int GetOwnSideID(int index)
     {
         return ownSideID[index];
     }
 
-    internal void RemoveOwnSide(int m_id)
+    internal void RemoveOwnSide(int robotId)
     {
-        if (ownSideID.Contains(m_id))
+        if (ownSideID.Contains(robotId))
         {
-            ownSideID.Remove(m_id);
+            ownSideID.Remove(robotId);
         }
     }
 }

@@ -178,16 +178,16 @@ public class MessageListener : MonoBehaviour {
     }
 
     /// <summary>
-    /// bytePos holds this team's two flag bits. &amp; 0x05 keeps the bit gating the
+    /// teamBits holds this team's two flag bits. &amp; 0x05 keeps the bit gating the
     /// invincibility-removed message, and &amp; 0x0A the bit gating the shield-lost message. Red
     /// 0x03 gives 0x01 and 0x02; blue 0x0C gives 0x04 and 0x08. Each message shows once, since
     /// nothing here clears its bit.
     /// </summary>
-    private void checkTeamShield(int robotId, byte bytePos)
+    private void checkTeamShield(int robotId, byte teamBits)
     {
-        byte shield = (byte)(bytePos & 0x05);
-        byte vincibility = (byte)(bytePos & 0x0A);
-        if ((baseShieldRemovedAlready & shield) == 0 &&
+        byte invincibleBit = (byte)(teamBits & 0x05);
+        byte shieldBit = (byte)(teamBits & 0x0A);
+        if ((baseShieldRemovedAlready & invincibleBit) == 0 &&
             !Utility.CheckBuffExist(robotId, (int)BUFF.ARMOR_FREE) &&
             !Utility.CheckBuffExist(robotId, (int)BUFF.BEGIN_TIME)
             )
@@ -197,8 +197,8 @@ public class MessageListener : MonoBehaviour {
             {
                 // No defense buff is left either, so both messages are merged into one and both
                 // bits are set.
-                baseShieldRemovedAlready |= bytePos;
-                if (bytePos == 0x03)
+                baseShieldRemovedAlready |= teamBits;
+                if (teamBits == 0x03)
                 {
                     showRedMiddleMessage(LanguageManager.GetString(StringCode.Message_RedBaseRemoveInvincibilityAndShiledLose));
                 }
@@ -209,8 +209,8 @@ public class MessageListener : MonoBehaviour {
             }
             else
             {
-                baseShieldRemovedAlready |= shield;
-                if (bytePos == 0x03)
+                baseShieldRemovedAlready |= invincibleBit;
+                if (teamBits == 0x03)
                 {
                     showRedMiddleMessage(LanguageManager.GetString(StringCode.Message_RedBaseRemoveInvincibility));
                 }
@@ -220,13 +220,13 @@ public class MessageListener : MonoBehaviour {
                 }
             }
         }
-        else if ((baseShieldRemovedAlready & vincibility) == 0 &&
+        else if ((baseShieldRemovedAlready & shieldBit) == 0 &&
             !Utility.CheckBuffExist(robotId, (int)BUFF.BASE_DEFENSE_INIT) &&
             !Utility.CheckBuffExist(robotId, (int)BUFF.BASE_DEFENSE_SAFETY)
             )
         {
-            baseShieldRemovedAlready |= vincibility;
-            if (bytePos == 0x03)
+            baseShieldRemovedAlready |= shieldBit;
+            if (teamBits == 0x03)
             {
                 showRedMiddleMessage(LanguageManager.GetString(StringCode.Message_RedBaseShiledLose));
             }

@@ -49,17 +49,17 @@ public class MineAnimation : MonoBehaviour
     /// <summary>
     /// Events with an id other than 1 are dropped after dequeuing.
     /// </summary>
-    void ProcessQueue(Sequence seq ,Transform prefab, EconomicEvent quee)
+    void ProcessQueue(Sequence seq ,Transform panel, EconomicEvent economicEvent)
     {
-        if (quee.id == 1)
+        if (economicEvent.id == 1)
         {
-            iniMineral(prefab, quee.type, quee.val);
+            iniMineral(panel, economicEvent.type, economicEvent.val);
         }
         else
         {
             return;
         }
-        AniFloat(prefab,seq);
+        AniFloat(panel,seq);
     }
 
     void AniFloat(Transform obj, Sequence seq)

@@ -211,7 +211,7 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 				mapClickInfoNotify.robotid = new byte[7];
 				for (int i = 0; i < MapMarkData.Instance.GetOwnSideCount(); i++)
 				{
-					mapClickInfoNotify.robotid[i] = (byte)MapMarkData.Instance.GetIndex(i);
+					mapClickInfoNotify.robotid[i] = (byte)MapMarkData.Instance.GetOwnSideID(i);
 				}
 			}
 			mapClickInfoNotify.type = 2;
@@ -254,24 +254,24 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 			}
 			else if (this.data.ClientTeamID == 0)
 			{
-				string str = "";
+				string recipients = "";
 				for (int j = 0; j < MapMarkData.Instance.GetOwnSideCount(); j++)
 				{
-					str += string.Format("R{0}", MapMarkData.Instance.GetIndex(j));
-					str += " ";
+					recipients += string.Format("R{0}", MapMarkData.Instance.GetOwnSideID(j));
+					recipients += " ";
 				}
-				MessageCenter.ShowMiddleRed(string.Format("成功向{0}发送机器人标记信息", str));
+				MessageCenter.ShowMiddleRed(string.Format("成功向{0}发送机器人标记信息", recipients));
 			}
 			else
 			{
-				string str2 = "";
+				string recipients = "";
 				for (int k = 0; k < MapMarkData.Instance.GetOwnSideCount(); k++)
 				{
 					// Blue ids are shown without the 100 offset, so 102 becomes B2.
-					str2 += string.Format("B{0}", MapMarkData.Instance.GetIndex(k) - 100);
-					str2 += " ";
+					recipients += string.Format("B{0}", MapMarkData.Instance.GetOwnSideID(k) - 100);
+					recipients += " ";
 				}
-				MessageCenter.ShowMiddleBlue(string.Format("成功向{0}发送机器人标记信息", str2));
+				MessageCenter.ShowMiddleBlue(string.Format("成功向{0}发送机器人标记信息", recipients));
 			}
 			byte[] data = ProtoManager.StructToBytes(mapClickInfoNotify);
 			UINetManager.Instance.SendProto(ProtoDef.MapClickInfo, data);

@@ -86,7 +86,7 @@ public class MouseMoveMap : MonoBehaviour, IPointerEnterHandler, IEventSystemHan
 				mapClickInfoNotify.robotid = new byte[7];
 				for (int i = 0; i < MapMarkData.Instance.GetOwnSideCount(); i++)
 				{
-					mapClickInfoNotify.robotid[i] = (byte)MapMarkData.Instance.GetIndex(i);
+					mapClickInfoNotify.robotid[i] = (byte)MapMarkData.Instance.GetOwnSideID(i);
 				}
 			}
 			mapClickInfoNotify.type = 1;
@@ -130,23 +130,23 @@ public class MouseMoveMap : MonoBehaviour, IPointerEnterHandler, IEventSystemHan
 			}
 			else if (this.m_data.ClientTeamID == 0)
 			{
-				string str = "";
+				string recipients = "";
 				for (int j = 0; j < MapMarkData.Instance.GetOwnSideCount(); j++)
 				{
-					str += string.Format("R{0}", MapMarkData.Instance.GetIndex(j));
-					str += " ";
+					recipients += string.Format("R{0}", MapMarkData.Instance.GetOwnSideID(j));
+					recipients += " ";
 				}
-				MessageCenter.ShowMiddleRed(string.Format("成功向{0}发送地图标记点", str));
+				MessageCenter.ShowMiddleRed(string.Format("成功向{0}发送地图标记点", recipients));
 			}
 			else
 			{
-				string str2 = "";
+				string recipients = "";
 				for (int k = 0; k < MapMarkData.Instance.GetOwnSideCount(); k++)
 				{
-					str2 += string.Format("B{0}", MapMarkData.Instance.GetIndex(k) - 100);
-					str2 += " ";
+					recipients += string.Format("B{0}", MapMarkData.Instance.GetOwnSideID(k) - 100);
+					recipients += " ";
 				}
-				MessageCenter.ShowMiddleBlue(string.Format("成功向{0}发送地图标记点", str2));
+				MessageCenter.ShowMiddleBlue(string.Format("成功向{0}发送地图标记点", recipients));
 			}
 			byte[] data = ProtoManager.StructToBytes(mapClickInfoNotify);
 			UINetManager.Instance.SendProto(ProtoDef.MapClickInfo, data);

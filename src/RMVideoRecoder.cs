@@ -75,10 +75,10 @@ public class RMVideoRecoder : MonoBehaviour
     {
         // Counts 5 s of scaled frame time so the end of the match is still captured. A progress
         // that has left End by then has started its own recording, which is kept.
-        float i = 0;
-        while (i < 5)
+        float elapsed = 0;
+        while (elapsed < 5)
         {
-            i += UnityEngine.Time.deltaTime;
+            elapsed += UnityEngine.Time.deltaTime;
             yield return 0;
         }
 

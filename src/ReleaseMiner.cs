@@ -19,14 +19,14 @@ public class ReleaseMiner : MonoBehaviour
     private int usefultime = 0;
     private bool isfiring = false;
     public ClientDataManager m_data;
-    private bool isYUressed = false;
+    private bool isYPressed = false;
     private float UPressedCountTimer = 0;
     private int count = 0;
     private INotifier notifier;
     void Start()
     {
         m_data = ClientDataManager.Instance;
-        isYUressed = false;
+        isYPressed = false;
         UPressedCountTimer = 0;
         count = 0;
         notifier = new Notifier(ThreadPool.MainLoop);
@@ -69,7 +69,7 @@ public class ReleaseMiner : MonoBehaviour
             }
             if (Tip.activeSelf == false) Tip.SetActive(true);
             // U is ignored for 0.1 s after a confirm so the box does not reopen straight away.
-            isYUressed = true;
+            isYPressed = true;
             UPressedCountTimer = 0;
         }
         // The early returns stop U from opening the box outside progress 5 or after both releases.
@@ -102,7 +102,7 @@ public class ReleaseMiner : MonoBehaviour
             return;
         }
         // The robot must be joined, connected and alive.
-        if (Input.GetKeyDown(KeyCode.U) && !isYUressed &&
+        if (Input.GetKeyDown(KeyCode.U) && !isYPressed &&
             m_data.rdata.robotStatus.joinState && m_data.rdata.robotStatus.connState && m_data.rdata.robotStatus.survivalState)
         {
             if (Check.activeSelf == false) Check.SetActive(true);
@@ -111,12 +111,12 @@ public class ReleaseMiner : MonoBehaviour
     }
     private void CheckUPressd()
     {
-        if (isYUressed)
+        if (isYPressed)
         {
             UPressedCountTimer += Time.deltaTime;
             if (UPressedCountTimer > 0.1f)
             {
-                isYUressed = false;
+                isYPressed = false;
                 UPressedCountTimer = 0;
             }
         }

@@ -492,7 +492,7 @@ public class RmRecorder : MonoSingleton<RmRecorder>
     {
         bool check = true;
         // Characters Windows rejects in file names, plus the comma.
-        string[] loe = { "/", @"\", ":", ",", "*", "?", "\"", "<", ">", "|" };
+        string[] invalidChars = { "/", @"\", ":", ",", "*", "?", "\"", "<", ">", "|" };
 
         if (string.IsNullOrEmpty(name))
         {
@@ -500,9 +500,9 @@ public class RmRecorder : MonoSingleton<RmRecorder>
         }
         else
         {
-            for (int i = 0; i < loe.Length; i++)
+            for (int i = 0; i < invalidChars.Length; i++)
             {
-                if (name.Contains(loe[i]))
+                if (name.Contains(invalidChars[i]))
                 {
                     check = false;
                     break;

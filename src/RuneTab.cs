@@ -19,7 +19,7 @@ public class RuneTab : MonoBehaviour
     private Text[] shootText;
     private Text[] shootRingNumber;
 
-    private Animator runeTab;
+    private Animator animator;
     private bool isDisplay;            //能量机关界面是否显示
     private float displaytimecount;    //能量机关界面持续显示计时
     private ClientDataManager m_data;
@@ -66,7 +66,7 @@ public class RuneTab : MonoBehaviour
         notifier = new Notifier(ThreadPool.MainLoop);
         notifier.AddEvent(ProtoDef.HitRuneInfoNotify, new System.Action<RecvProtoEvent>(OnHitRuneInfoNotify));
         notifier.AddEvent(ProtoDef.HitRuneNotify, new System.Action<RecvProtoEvent>(OnHitRuneNotify));
-        runeTab = GetComponent<Animator>();
+        animator = GetComponent<Animator>();
     }
 
     // Update is called once per frame
@@ -150,7 +150,7 @@ public class RuneTab : MonoBehaviour
     private void ShowRuneTab()
     {
         bgTab.SetActive(true);
-        runeTab.Play("show");
+        animator.Play("show");
 
     }
     /// <summary>
@@ -159,7 +159,7 @@ public class RuneTab : MonoBehaviour
     private void HideRuneTab()
     {
         // Only starts the animation; bgTab stays active until Hide runs.
-        runeTab.Play("hide");
+        animator.Play("hide");
     }
 
     private void Hide()

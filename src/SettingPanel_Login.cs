@@ -115,24 +115,24 @@ public class SettingPanel_Login : MonoBehaviour
         {
             // Options 0–6 give codes 1–7 and 7–13 give 101–107, the inverse of the read in Start.
             // Names exist only for 1–6 and 101–106; any other code sends an empty name.
-            int combo = 0;
+            int seat = 0;
             if (combobox.value >= 0 && combobox.value <= 6)
             {
-                combo = combobox.value + 1;
+                seat = combobox.value + 1;
             }
             else if (combobox.value >= 7 && combobox.value <= 13)
             {
-                combo = combobox.value - 6 + 100;
+                seat = combobox.value - 6 + 100;
             }
             else
             {
-                combo = 0;
+                seat = 0;
             }
             string name = "";
-            if (combo >= 1 && combo <= 6) name = "RED" + combo;
-            else if (combo >= 101 && combo <= 106) name = "BLUE" + (combo - 100);
+            if (seat >= 1 && seat <= 6) name = "RED" + seat;
+            else if (seat >= 101 && seat <= 106) name = "BLUE" + (seat - 100);
 
-            UILoginManager.Instance.Login((byte)combo, name);
+            UILoginManager.Instance.Login((byte)seat, name);
         }
         else
         {

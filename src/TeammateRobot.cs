@@ -276,41 +276,41 @@ public class TeammateRobot : MonoBehaviour
             this.blood_gray.sprite = SpriteManager.Get(path, 0);
             this.blood_mask.sprite = SpriteManager.Get(path, 0);
 
-            float s = 0;   
-            float f = 0;
+            float shootTimeLeft = 0;   
+            float cdLeft = 0;
 
             bool isFire = false;
             if (team == TeamType.Red)
             {
                 isFire = (data.redAirplaneStatus.isFire == 1);
-                s = data.redAirplaneStatus.curshoottime;
+                shootTimeLeft = data.redAirplaneStatus.curshoottime;
                 // Negative server values are clamped to 0 so the fill and the seconds text never
                 // go below zero.
-                if (s < 0)
+                if (shootTimeLeft < 0)
                 {
-                    s = 0;
+                    shootTimeLeft = 0;
                 }
 
-                f = data.redAirplaneStatus.cdleft;
-                if (f < 0)
+                cdLeft = data.redAirplaneStatus.cdleft;
+                if (cdLeft < 0)
                 {
-                    f = 0;
+                    cdLeft = 0;
                 }
             }
 
             if (team == TeamType.Blue)
             {
                 isFire = (data.blueAirplaneStatus.isFire == 1);
-                s = data.blueAirplaneStatus.curshoottime;
-                if (s < 0)
+                shootTimeLeft = data.blueAirplaneStatus.curshoottime;
+                if (shootTimeLeft < 0)
                 {
-                    s = 0;
+                    shootTimeLeft = 0;
                 }
 
-                f = data.blueAirplaneStatus.cdleft;
-                if (f < 0)
+                cdLeft = data.blueAirplaneStatus.cdleft;
+                if (cdLeft < 0)
                 {
-                    f = 0;
+                    cdLeft = 0;
                 }
             }
 
@@ -334,16 +334,16 @@ public class TeammateRobot : MonoBehaviour
             else if (isFire)
             {
                 // Drains over a 30 s shooting window, so 15 s left gives 0.5.
-                this.blood_slid.fillAmount = s / 30.0f;
+                this.blood_slid.fillAmount = shootTimeLeft / 30.0f;
                 this.coolingTime.text = "";
             }
             else
             {
-                // Recharge progress over 175 s: f = 120 gives 55/175 ≈ 0.31, and f = 0 gives a
+                // Recharge progress over 175 s: cdLeft = 120 gives 55/175 ≈ 0.31, and cdLeft = 0 gives a
                 // full bar.
-                this.blood_slid.fillAmount = (50 + 5 + 120 - f) / (50 + 5 + 120);//倒计时50+5，cd是120
+                this.blood_slid.fillAmount = (50 + 5 + 120 - cdLeft) / (50 + 5 + 120);//倒计时50+5，cd是120
 
-                if (f <= 0)
+                if (cdLeft <= 0)
                 {
                     if (this.coolingTime.gameObject.activeSelf)
                     {
@@ -357,7 +357,7 @@ public class TeammateRobot : MonoBehaviour
                         this.coolingTime.gameObject.SetActive(true);
                     }
                     // Whole seconds, truncated, so 3.9 shows "3s".
-                    this.coolingTime.text = string.Format("{0}s", (int)f);
+                    this.coolingTime.text = string.Format("{0}s", (int)cdLeft);
 
                 }
             }
@@ -535,8 +535,8 @@ public class TeammateRobot : MonoBehaviour
                 // Buff 10006 is the revive buff checked above. Progress is the elapsed share of
                 // its time, truncated to a whole percent.
                 var buffData = Utility.GetBuffByRobotID(m_id, 10006);
-                int count = (int)((1 - buffData.buff_left_time / buffData.buff_max_time) * 100);
-                this.reliving.text = string.Format("{0:F0}%", count);
+                int percent = (int)((1 - buffData.buff_left_time / buffData.buff_max_time) * 100);
+                this.reliving.text = string.Format("{0:F0}%", percent);
                 this.tip.gameObject.SetActive(false);
             }
             else

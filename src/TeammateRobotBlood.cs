@@ -105,12 +105,12 @@ public class TeammateRobotBlood : MonoBehaviour
 
         // Example: 5 segments and 130/200 HP give 3.25, which is three full segments and the
         // fourth at quarter width.
-        float ddd = (float)hp / maxHp * bloodArr.Length;
-        int ssss = (int)Math.Floor(ddd);
+        float filledSegments = (float)hp / maxHp * bloodArr.Length;
+        int fullSegments = (int)Math.Floor(filledSegments);
 
         int index;
         float overSize;
-        for (index = 0; index < ssss; index++)
+        for (index = 0; index < fullSegments; index++)
         {
             if (index >= bloodArr.Length)
             {
@@ -120,7 +120,7 @@ public class TeammateRobotBlood : MonoBehaviour
             bloodArr[index].SetNativeSize();
         }
 
-        overSize = ddd - ssss;
+        overSize = filledSegments - fullSegments;
 
         // At full HP, index equals the length and no partial segment is drawn.
         if (index < bloodArr.Length)

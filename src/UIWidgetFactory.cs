@@ -239,11 +239,9 @@ public class UIWidgetFactory
     }
 
     //创建获得底盘积分和获得经验条目
-    public GameObject CreateGainPointItem(Transform panel_0)
+    public GameObject CreateGainPointItem(Transform panel)
     {
-        // The parameter named panel_0 hides the field of the same name, so the caller's transform
-        // is used, not the cached Panel_0.
-        return GameObject.Instantiate(Resources.Load(prefabPath_GainPoint), panel_0, false) as GameObject;
+        return GameObject.Instantiate(Resources.Load(prefabPath_GainPoint), panel, false) as GameObject;
     }
 
     //创建基地item
