@@ -365,12 +365,12 @@ public class BattleMessage: MonoBehaviour {
         if (Utility.GetTeamByRobotId(r.robotId) == Utility.GetTeamByRobotId(data.rdata.robotID))
         {
             AppendMessage(string.Format("我方{0}号机器人已复活",
-                (int)(r.robotId > 100 ? r.robotId - 100 : r.robotId)), MessageColorType.Green);
+                (r.robotId > 100 ? r.robotId - 100 : r.robotId)), MessageColorType.Green);
         }
         else
         {
             AppendMessage(string.Format("敌方{0}号机器人已复活",
-                (int)(r.robotId > 100 ? r.robotId - 100 : r.robotId)), MessageColorType.Red);
+                (r.robotId > 100 ? r.robotId - 100 : r.robotId)), MessageColorType.Red);
         }
     }
 

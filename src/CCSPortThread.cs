@@ -479,7 +479,7 @@ public class CCSPortThread : WorkerThread
                     if (header.datalen != 8)
                     {
                         Debuger.Log(DebugLogEnum.GAMESERVICE, "自定义控制器0306收包数据长度不为8字节，丢弃！");
-                        Array.Copy(m_cache, packagelen, m_cache, 0, (int)(m_len - packagelen));
+                        Array.Copy(m_cache, packagelen, m_cache, 0, m_len - packagelen);
                         m_len -= packagelen;
                         continue;
                     }
@@ -514,7 +514,7 @@ public class CCSPortThread : WorkerThread
                     if (header.datalen != 30)
                     {
                         Debuger.Log(DebugLogEnum.GAMESERVICE, "自定义控制器0302收包数据长度不为30字节，丢弃！");
-                        Array.Copy(m_cache, packagelen, m_cache, 0, (int)(m_len - packagelen));
+                        Array.Copy(m_cache, packagelen, m_cache, 0, m_len - packagelen);
                         m_len -= packagelen;
                         continue;
                     }
@@ -525,17 +525,17 @@ public class CCSPortThread : WorkerThread
                     //头
                     byte[] head = new byte[5];
                     head[0] = 0xA5; //起始字节
-                    head[1] = (byte)30;  //长度高八位
+                    head[1] = 30;  //长度高八位
                     head[2] = 0; //长度低八位
                     head[3] = m_cache[3]; //序列号高八位
                     // The header CRC8 covers the first four bytes.
-                    head[4] = CRCCheck_StudentSerialPort.GetCRC8(head, (int)(head.Length - 1)); //CRC8
+                    head[4] = CRCCheck_StudentSerialPort.GetCRC8(head, head.Length - 1); //CRC8
 
                     Array.Copy(head, 0, package, 0, 5);
                     //数据域
-                    Array.Copy(m_cache, 5, package, 5,(int)(header.datalen+2));
+                    Array.Copy(m_cache, 5, package, 5,header.datalen+2);
                     //crc16校验
-                    byte[] crc16 = ProtoManager.StructToBytes(CRCCheck_StudentSerialPort.GetCRC16(package, (int)(37)));
+                    byte[] crc16 = ProtoManager.StructToBytes(CRCCheck_StudentSerialPort.GetCRC16(package, 37));
                     Array.Copy(crc16, 0, package, 37, crc16.Length);
 
                     CmdId cmd_Recv = Video2019ProtoIDConvertor.GetVideoCmdID(ProtoDef.CMD_ID_SEND_CUSTOM_DATA);
@@ -553,7 +553,7 @@ public class CCSPortThread : WorkerThread
                 Debuger.LogError(DebugLogEnum.GAMESERVICE, "协议整包校验失败...");
             }
 
-            Array.Copy(m_cache, packagelen, m_cache, 0, (int)(m_len - packagelen));
+            Array.Copy(m_cache, packagelen, m_cache, 0, m_len - packagelen);
             m_len -= packagelen;
             continue;
         }
@@ -574,7 +574,7 @@ public class CCSPortThread : WorkerThread
                 break;
             }
         }
-        Array.Copy(m_cache, index, m_cache, 0, (int)(m_len - index));
+        Array.Copy(m_cache, index, m_cache, 0, m_len - index);
         m_len -= index;
     }
 
@@ -591,7 +591,7 @@ public class CCSPortThread : WorkerThread
         }
 
         // The last header byte is the CRC8 of the bytes before it.
-        if (CRCCheck_StudentSerialPort.GetCRC8(m_cache, (int)(structsize - 1)) == m_cache[(int)(structsize - 1)])
+        if (CRCCheck_StudentSerialPort.GetCRC8(m_cache, structsize - 1) == m_cache[structsize - 1])
         {
             header = (FrameHeader)ProtoManager.BytesToStruct(m_cache, 0, typeof(FrameHeader));
             return true;

@@ -169,7 +169,7 @@ public class CallHelp : MonoBehaviour
 			tip.text = string.Format("冷却倒计时 {0}秒", (int)CoolingTime);
             // During cooldown the call costs callHelpCost coins. With fewer coins the prompt turns
             // red and H is disabled.
-            if(m_data.teamInfos[(int)m_data.ClientTeamID].coinNum < CallHelp.callHelpCost)
+            if(m_data.teamInfos[m_data.ClientTeamID].coinNum < CallHelp.callHelpCost)
             {
                 tip2.text = string.Format("金币不足");
                 tip2.color = Color.red;
@@ -203,7 +203,7 @@ public class CallHelp : MonoBehaviour
 		//检查是否召唤空中支援
 		if (Input.GetKeyDown (KeyCode.H) && !isYPressed 
 		    && !DataManager.Instance.isMiddleMapShow
-            && m_data.teamInfos[(int)m_data.ClientTeamID].coinNum >= CallHelp.callHelpCost
+            && m_data.teamInfos[m_data.ClientTeamID].coinNum >= CallHelp.callHelpCost
             && (callsLeft > 0 && leftShootingTime <= 0)
             && m_data.rdata.robotStatus.joinState && m_data.rdata.robotStatus.connState
             && m_data.rdata.robotStatus.survivalState)
@@ -298,7 +298,7 @@ public class CallHelp : MonoBehaviour
     /// 检查金币数量是否足够
     void CheckCoinNum()
     {
-        if (m_data.teamInfos[(int)m_data.ClientTeamID].coinNum < CallHelp.callHelpCost && Check.activeSelf)
+        if (m_data.teamInfos[m_data.ClientTeamID].coinNum < CallHelp.callHelpCost && Check.activeSelf)
             Check.SetActive(false);
     }
 

@@ -21,7 +21,7 @@ public class CoinItem : MonoBehaviour
     }
     void Update()
     {
-        RedCoin.text = (m_data.teamInfos[(int)RobotCampType.ROBOT_CAMP_TYPE_RED].coinNum).ToString();
-        BlueCoin.text = (m_data.teamInfos[(int)RobotCampType.ROBOT_CAMP_TYPE_BLUE].coinNum).ToString();
+        RedCoin.text = (m_data.teamInfos[RobotCampType.ROBOT_CAMP_TYPE_RED].coinNum).ToString();
+        BlueCoin.text = (m_data.teamInfos[RobotCampType.ROBOT_CAMP_TYPE_BLUE].coinNum).ToString();
     }
 }

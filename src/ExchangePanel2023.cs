@@ -320,7 +320,7 @@ public class ExchangePanel2023 : MonoBehaviour
     {
         // exchange_pro_data must have an entry at the client's team ID, since this runs every
         // frame from Update.
-        return m_data.exchange_pro_data[(int)m_data.ClientTeamID].coins_exchange;
+        return m_data.exchange_pro_data[m_data.ClientTeamID].coins_exchange;
     }
 
     /// <summary>
@@ -391,8 +391,8 @@ public class ExchangePanel2023 : MonoBehaviour
 
           //--优先判断组件状态
 
-        if (m_data.exchange_pro_data[(int)m_data.ClientTeamID].state == Exchange2023StatusFromServer.Init
-            || m_data.exchange_pro_data[(int)m_data.ClientTeamID].state == Exchange2023StatusFromServer.ResetPoint)
+        if (m_data.exchange_pro_data[m_data.ClientTeamID].state == Exchange2023StatusFromServer.Init
+            || m_data.exchange_pro_data[m_data.ClientTeamID].state == Exchange2023StatusFromServer.ResetPoint)
         {
             // ChooseMode may stay open while the server is idle, since difficulty is picked from
             // there.
@@ -400,21 +400,21 @@ public class ExchangePanel2023 : MonoBehaviour
                 && cur_status.status != ExchangeState2023.ChooseMode)
                 SetStatus(typeof(Exchange2023StatusInit));
         }
-        else if (m_data.exchange_pro_data[(int)m_data.ClientTeamID].state == Exchange2023StatusFromServer.GoClear
-            || m_data.exchange_pro_data[(int)m_data.ClientTeamID].state == Exchange2023StatusFromServer.GoExchangePoint
-            || m_data.exchange_pro_data[(int)m_data.ClientTeamID].state == Exchange2023StatusFromServer.Resetting)
+        else if (m_data.exchange_pro_data[m_data.ClientTeamID].state == Exchange2023StatusFromServer.GoClear
+            || m_data.exchange_pro_data[m_data.ClientTeamID].state == Exchange2023StatusFromServer.GoExchangePoint
+            || m_data.exchange_pro_data[m_data.ClientTeamID].state == Exchange2023StatusFromServer.Resetting)
         {
             // The three moving server states share one Move state. It is rebuilt only on entry,
             // and its DoUpdate follows changes among them.
             if (cur_status.status != ExchangeState2023.Running)
                 SetStatus(typeof(Exchange2023StatusMove));
         }
-        else if (m_data.exchange_pro_data[(int)m_data.ClientTeamID].state == Exchange2023StatusFromServer.Stop)
+        else if (m_data.exchange_pro_data[m_data.ClientTeamID].state == Exchange2023StatusFromServer.Stop)
         {
             if (cur_status.status != ExchangeState2023.Init)
                 SetStatus(typeof(Exchange2023StatusInit));
         }
-        else if (m_data.exchange_pro_data[(int)m_data.ClientTeamID].state == Exchange2023StatusFromServer.ExchangePoint
+        else if (m_data.exchange_pro_data[m_data.ClientTeamID].state == Exchange2023StatusFromServer.ExchangePoint
             && cur_status.status != ExchangeState2023.ConfirmExchange
             && cur_status.status != ExchangeState2023.PushOre
             && cur_status.status != ExchangeState2023.ChooseMode)
@@ -514,7 +514,7 @@ public class Exchange2023StatusInit : ExchangeBaseStatus2023
             return;
         }
 
-        if (parent.m_data.exchange_pro_data[(int)parent.m_data.ClientTeamID].state == Exchange2023StatusFromServer.GoExchangePoint)
+        if (parent.m_data.exchange_pro_data[parent.m_data.ClientTeamID].state == Exchange2023StatusFromServer.GoExchangePoint)
         {
             parent.p1_label.text = "请等待上一次兑换流程结束";
             parent.p1_h_bg.sprite = parent.h_unable;
@@ -572,7 +572,7 @@ public class Exchange2023StatusMove : ExchangeBaseStatus2023
         status = ExchangeState2023.Running;
         parent.SetPanel(4);
         // Throws when exchange_level is not a position in difficulty_list.
-        parent.p4_level.text = ExchangePanel2023.difficulty_list[parent.m_data.exchange_pro_data[(int)parent.m_data.ClientTeamID].exchange_level];
+        parent.p4_level.text = ExchangePanel2023.difficulty_list[parent.m_data.exchange_pro_data[parent.m_data.ClientTeamID].exchange_level];
         parent.p4_tip.text = "运动中...";
         SetMoveLabel();
         parent.EnableCanvasGroup(parent.difficulty_goup, false);
@@ -580,15 +580,15 @@ public class Exchange2023StatusMove : ExchangeBaseStatus2023
 
     public void SetMoveLabel()
     {
-        if (parent.m_data.exchange_pro_data[(int)parent.m_data.ClientTeamID].state == Exchange2023StatusFromServer.GoClear)
+        if (parent.m_data.exchange_pro_data[parent.m_data.ClientTeamID].state == Exchange2023StatusFromServer.GoClear)
         {
             parent.p4_movetip.text = "前往清矿点";
         }
-        else if (parent.m_data.exchange_pro_data[(int)parent.m_data.ClientTeamID].state == Exchange2023StatusFromServer.GoExchangePoint)
+        else if (parent.m_data.exchange_pro_data[parent.m_data.ClientTeamID].state == Exchange2023StatusFromServer.GoExchangePoint)
         {
             parent.p4_movetip.text = "前往兑矿点";
         }
-        else if (parent.m_data.exchange_pro_data[(int)parent.m_data.ClientTeamID].state == Exchange2023StatusFromServer.Resetting)
+        else if (parent.m_data.exchange_pro_data[parent.m_data.ClientTeamID].state == Exchange2023StatusFromServer.Resetting)
         {
             parent.p4_movetip.text = "前往复位点";
         }
@@ -632,16 +632,16 @@ public class Exchange2023StatusConfirmExchange : ExchangeBaseStatus2023
     {
         // Once either the RFID or the infrared state reads 1, T is greyed and ignored, so
         // difficulty cannot be changed from here.
-        if (parent.m_data.exchange_pro_data[(int)parent.m_data.ClientTeamID].mineral_rfid_state == 1
-            || parent.m_data.exchange_pro_data[(int)parent.m_data.ClientTeamID].IrState == 1)
+        if (parent.m_data.exchange_pro_data[parent.m_data.ClientTeamID].mineral_rfid_state == 1
+            || parent.m_data.exchange_pro_data[parent.m_data.ClientTeamID].IrState == 1)
             parent.tip3.color = parent.disable_grey;
         else
             parent.tip3.color = Color.white;
 
         if (Input.GetKeyDown(KeyCode.T))
         {
-            if (parent.m_data.exchange_pro_data[(int)parent.m_data.ClientTeamID].mineral_rfid_state == 1
-                || parent.m_data.exchange_pro_data[(int)parent.m_data.ClientTeamID].IrState == 1)
+            if (parent.m_data.exchange_pro_data[parent.m_data.ClientTeamID].mineral_rfid_state == 1
+                || parent.m_data.exchange_pro_data[parent.m_data.ClientTeamID].IrState == 1)
                 return;
 
             parent.SetStatus(typeof(Exchange2023StatusChooseMode));
@@ -659,7 +659,7 @@ public class Exchange2023StatusConfirmExchange : ExchangeBaseStatus2023
             Utility.SendGMOrder("-exchangeproaction {0} {1} 0", parent.GetExchangeRobotID(), Exchange2023Command.ConfirmExchange);
         }
 
-        if (parent.m_data.exchange_pro_data[(int)parent.m_data.ClientTeamID].mineral_rfid_state == 0)
+        if (parent.m_data.exchange_pro_data[parent.m_data.ClientTeamID].mineral_rfid_state == 0)
         {
             parent.p3_check_icon2.gameObject.SetActive(false);
             parent.p3_check_label2.color = parent.disable_grey;
@@ -670,7 +670,7 @@ public class Exchange2023StatusConfirmExchange : ExchangeBaseStatus2023
             parent.p3_check_label2.color = parent.able_green;
         }
 
-        if (parent.m_data.exchange_pro_data[(int)parent.m_data.ClientTeamID].IrState == 0)
+        if (parent.m_data.exchange_pro_data[parent.m_data.ClientTeamID].IrState == 0)
         {
             parent.p3_check_icon1.gameObject.SetActive(false);
             parent.p3_check_label1.color = parent.disable_grey;
@@ -681,8 +681,8 @@ public class Exchange2023StatusConfirmExchange : ExchangeBaseStatus2023
             parent.p3_check_label1.color = parent.able_green;
         }
 
-        if (parent.m_data.exchange_pro_data[(int)parent.m_data.ClientTeamID].mineral_rfid_state == 1 
-            && parent.m_data.exchange_pro_data[(int)parent.m_data.ClientTeamID].IrState == 1)
+        if (parent.m_data.exchange_pro_data[parent.m_data.ClientTeamID].mineral_rfid_state == 1 
+            && parent.m_data.exchange_pro_data[parent.m_data.ClientTeamID].IrState == 1)
         {
             parent.y_key_bg.sprite = SpriteManager.Get("bg_green");
             parent.y_key.color = parent.able_green;
@@ -695,7 +695,7 @@ public class Exchange2023StatusConfirmExchange : ExchangeBaseStatus2023
             parent.y_key_label.color = parent.disable_grey;
         }
 
-        parent.tip2.text = ExchangePanel2023.difficulty_list[parent.m_data.exchange_pro_data[(int)parent.m_data.ClientTeamID].exchange_level];
+        parent.tip2.text = ExchangePanel2023.difficulty_list[parent.m_data.exchange_pro_data[parent.m_data.ClientTeamID].exchange_level];
     }
 }
 

@@ -120,8 +120,8 @@ public class GainPoint : MonoBehaviour
             }
 
             // Energy is read as a percentage of the bar width, so 45 gives a scale of 0.45.
-            float redbarscale = (float)m_data.teamInfos[0].gainPointData / 100f;
-            float bluebarscale = (float)m_data.teamInfos[1].gainPointData / 100f;
+            float redbarscale = m_data.teamInfos[0].gainPointData / 100f;
+            float bluebarscale = m_data.teamInfos[1].gainPointData / 100f;
             redBar.rectTransform.localScale = new Vector2(redbarscale, 1);
             blueBar.rectTransform.localScale = new Vector2(bluebarscale, 1);
         }

@@ -55,11 +55,11 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 		{
 			if (mapClickInfoNotify.robotid[i] != 0)
 			{
-				list.Add((int)mapClickInfoNotify.robotid[i]);
+				list.Add(mapClickInfoNotify.robotid[i]);
 			}
 		}
 		// A targeted mark is shown only if the local robot is among the recipients.
-		if (list.Contains((int)this.data.rdata.robotID))
+		if (list.Contains(this.data.rdata.robotID))
 		{
 			this.SetMarkFromAirplane(mapClickInfoNotify);
 			this.DisplayTip(mapClickInfoNotify);
@@ -90,7 +90,7 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 			{
 				// The local team is red here, so the marked enemy is blue and id 103 is shown as
 				// B3. Red ids in the branch below are shown unchanged.
-				MessageCenter.ShowMiddleRed(string.Format(" 敌方B{0}机器人已被标记", (int)(info.enemy_id - 100)));
+				MessageCenter.ShowMiddleRed(string.Format(" 敌方B{0}机器人已被标记", info.enemy_id - 100));
 				return;
 			}
 			MessageCenter.ShowMiddleBlue(string.Format(" 敌方R{0}机器人已被标记", info.enemy_id));
@@ -106,7 +106,7 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 		{
 			return;
 		}
-		if ((int)info.enemy_id != this.m_id)
+		if (info.enemy_id != this.m_id)
 		{
 			return;
 		}
@@ -197,7 +197,7 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 			mapClickInfoNotify.enemy_id = (byte)this.m_id;
 			// teamid is the sender's team, the opposite of the marked robot's team, and the
 			// receiver's team check depends on that.
-			mapClickInfoNotify.teamid = ((teamID == 0) ? (byte)1 : (byte)0);
+			mapClickInfoNotify.teamid = ((teamID == 0) ? 1 : 0);
 			// With no recipients picked, the mark goes to the whole team and robotid stays all
 			// zero.
 			if (MapMarkData.Instance.GetOwnSideCount() == 0)
@@ -380,7 +380,7 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 				{
 					if (Input.GetKeyDown(keyCode))
 					{
-						Cursor.SetCursor(this.cursorArray[(int)(keyCode - KeyCode.A)], this.hotSpot, this.cursorMode);
+						Cursor.SetCursor(this.cursorArray[keyCode - KeyCode.A], this.hotSpot, this.cursorMode);
 						this.curText = ClientDataManager.Alphabet[keyCode];
 						this.mode = MarkMapMode.Other;
 					}

@@ -115,8 +115,8 @@ public class MouseMoveMap : MonoBehaviour, IPointerEnterHandler, IEventSystemHan
 			// ushort.
 			mapClickInfoNotify.screen_x = (ushort)this.cur_position_x;
 			mapClickInfoNotify.screen_y = (ushort)this.cur_position_y;
-			mapClickInfoNotify.map_x = this.ChangeXToMap((float)this.cur_position_x);
-			mapClickInfoNotify.map_y = this.ChangeYToMap((float)this.cur_position_y);
+			mapClickInfoNotify.map_x = this.ChangeXToMap(this.cur_position_x);
+			mapClickInfoNotify.map_y = this.ChangeYToMap(this.cur_position_y);
 			if (mapClickInfoNotify.isSendAll == 1)
 			{
 				if (this.m_data.ClientTeamID == 0)
@@ -196,7 +196,7 @@ public class MouseMoveMap : MonoBehaviour, IPointerEnterHandler, IEventSystemHan
 				{
 					if (Input.GetKeyDown(keyCode))
 					{
-						Cursor.SetCursor(this.cursorArray[(int)(keyCode - KeyCode.A)], this.hotSpot, this.cursorMode);
+						Cursor.SetCursor(this.cursorArray[keyCode - KeyCode.A], this.hotSpot, this.cursorMode);
 						this.curText = ClientDataManager.Alphabet[keyCode];
 						this.mode = MarkMapMode.Other;
 					}

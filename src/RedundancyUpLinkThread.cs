@@ -45,7 +45,7 @@ public class RedundancyUpLinkThread : WorkerThread
                     {
                         // Drains decoded payloads only while the request queue is empty, and stops
                         // when the decoder returns 0.
-                        var ret = RmProtoOptimizer.rm_proto_optim_decode_out(desc, (IntPtr)buf);
+                        var ret = RmProtoOptimizer.rm_proto_optim_decode_out(desc, buf);
                         if (ret == 0)
                         {
                             break;

@@ -41,7 +41,7 @@ public class RobotBuffGrid : MonoBehaviour
             }
             icons[n].gameObject.SetActive(true);
             icons[n].sprite = SpriteManager.Get("buff_{0}", slots[i].buff_tid);
-            icons[n].fillAmount = slots[i].buff_max_time > 0 ? (float)slots[i].buff_left_time / slots[i].buff_max_time : 1;
+            icons[n].fillAmount = slots[i].buff_max_time > 0 ? slots[i].buff_left_time / slots[i].buff_max_time : 1;
             n++;
         }
         for (int i = n; i < icons.Count; i++)

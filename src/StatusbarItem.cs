@@ -449,7 +449,7 @@ public class StatusbarItem : MonoBehaviour
 
 			// Below 20% health, for example 119 of 600, the low sprite shows and the flashing
 			// effect starts once. The effect stops only after health recovers.
-			if ((float)data.rdata.curHP < (float)data.rdata.fixHP * 0.2f)
+			if (data.rdata.curHP < data.rdata.fixHP * 0.2f)
 			{
 				blood.sprite = SpriteManager.Get("red_statusbar_blood_slid_low");
 				if (!lowBloodEffect.running)
@@ -478,7 +478,7 @@ public class StatusbarItem : MonoBehaviour
 			bloodbg.sprite = SpriteManager.Get("blue_statusbar_blood_background");
 			addbuff.sprite = SpriteManager.Get("blue_statusbar_blood_slid_addbuff");
 
-			if ((float)data.rdata.curHP < (float)data.rdata.fixHP * 0.2f)
+			if (data.rdata.curHP < data.rdata.fixHP * 0.2f)
 			{
 				blood.sprite = SpriteManager.Get("blue_statusbar_blood_slid_low");
 				if (!lowBloodEffect.running)

@@ -192,7 +192,7 @@ public class VirtualSupply : MonoBehaviour {
         }
 
         // With fewer than 50 team coins every button is disabled.
-        if(m_data.teamInfos[(int)m_data.ClientTeamID].coinNum < 50)
+        if(m_data.teamInfos[m_data.ClientTeamID].coinNum < 50)
         {
             PlayAnimation();
             middle_messgeLabel.text = LanguageManager.GetString("ReloadingPanel_NoEnoughCoin");
@@ -206,7 +206,7 @@ public class VirtualSupply : MonoBehaviour {
             return;
         }
 
-        if(m_data.teamInfos[(int)m_data.ClientTeamID].SmallBulletCanBuyNum < 50)
+        if(m_data.teamInfos[m_data.ClientTeamID].SmallBulletCanBuyNum < 50)
         {
             PlayAnimation();
             middle_messgeLabel.text = LanguageManager.GetString("ReloadingPanel_NoEnoughSmallBullet");
@@ -240,7 +240,7 @@ public class VirtualSupply : MonoBehaviour {
         middle_messgeLabel.text = string.Empty;
         // Each button is enabled only when the team's buyable stock covers its amount. For
         // example, a stock of 180 enables 50, 100 and 150. Stock below 50 already returned above.
-        if (m_data.teamInfos[(int)m_data.ClientTeamID].SmallBulletCanBuyNum >= 300)
+        if (m_data.teamInfos[m_data.ClientTeamID].SmallBulletCanBuyNum >= 300)
         {
             StopAnimation();
             SetButtonEnable(Add50, true);
@@ -250,7 +250,7 @@ public class VirtualSupply : MonoBehaviour {
             SetButtonEnable(Add250, true);
             SetButtonEnable(Add300, true);
         }
-        else if (m_data.teamInfos[(int)m_data.ClientTeamID].SmallBulletCanBuyNum >= 250)
+        else if (m_data.teamInfos[m_data.ClientTeamID].SmallBulletCanBuyNum >= 250)
         {
             StopAnimation();
             SetButtonEnable(Add50, true);
@@ -260,7 +260,7 @@ public class VirtualSupply : MonoBehaviour {
             SetButtonEnable(Add250, true);
             SetButtonEnable(Add300, false);
         }
-        else if (m_data.teamInfos[(int)m_data.ClientTeamID].SmallBulletCanBuyNum >= 200)
+        else if (m_data.teamInfos[m_data.ClientTeamID].SmallBulletCanBuyNum >= 200)
         {
             StopAnimation();
             SetButtonEnable(Add50, true);
@@ -270,7 +270,7 @@ public class VirtualSupply : MonoBehaviour {
             SetButtonEnable(Add250, false);
             SetButtonEnable(Add300, false);
         }
-        else if (m_data.teamInfos[(int)m_data.ClientTeamID].SmallBulletCanBuyNum >= 150)
+        else if (m_data.teamInfos[m_data.ClientTeamID].SmallBulletCanBuyNum >= 150)
         {
             StopAnimation();
             SetButtonEnable(Add50, true);
@@ -280,7 +280,7 @@ public class VirtualSupply : MonoBehaviour {
             SetButtonEnable(Add250, false);
             SetButtonEnable(Add300, false);
         }
-        else if (m_data.teamInfos[(int)m_data.ClientTeamID].SmallBulletCanBuyNum >= 100)
+        else if (m_data.teamInfos[m_data.ClientTeamID].SmallBulletCanBuyNum >= 100)
         {
             StopAnimation();
             SetButtonEnable(Add50, true);
@@ -290,7 +290,7 @@ public class VirtualSupply : MonoBehaviour {
             SetButtonEnable(Add250, false);
             SetButtonEnable(Add300, false);
         }
-        else if (m_data.teamInfos[(int)m_data.ClientTeamID].SmallBulletCanBuyNum >= 50)
+        else if (m_data.teamInfos[m_data.ClientTeamID].SmallBulletCanBuyNum >= 50)
         {
             StopAnimation();
             SetButtonEnable(Add50, true);
@@ -329,7 +329,7 @@ public class VirtualSupply : MonoBehaviour {
     {
         // Shows this robot's remaining small ammo against the team's buyable stock, e.g.
         // "120/300".
-        AvailableBullets.text = m_data.rdata.small_shooter1_left_sum.ToString() + "/" + m_data.teamInfos[(int)m_data.ClientTeamID].SmallBulletCanBuyNum.ToString();
+        AvailableBullets.text = m_data.rdata.small_shooter1_left_sum.ToString() + "/" + m_data.teamInfos[m_data.ClientTeamID].SmallBulletCanBuyNum.ToString();
         // The fail timer runs before CheckAvailable, so an expired failure tip is cleared in the
         // same frame.
         CheckFailTip();
