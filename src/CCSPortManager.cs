@@ -69,8 +69,7 @@ public class CCSPortManager
         if (status.StartsWith("Connected"))
         {
             m_isConnected = true;
-            int dIndex = "Connected : ".Length;
-            m_curPortName = status.Substring(dIndex);
+            m_curPortName = status.Substring("Connected : ".Length);
             Debuger.Log(DebugLogEnum.GAMESERVICE, "自定义控制器串口打开");
         }
         else

@@ -538,7 +538,6 @@ public class CCSPortThread : WorkerThread
                     byte[] crc16 = ProtoManager.StructToBytes(CRCCheck_StudentSerialPort.GetCRC16(package, 37));
                     Array.Copy(crc16, 0, package, 37, crc16.Length);
 
-                    CmdId cmd_Recv = Video2019ProtoIDConvertor.GetVideoCmdID(ProtoDef.CMD_ID_SEND_CUSTOM_DATA);
                     control_Times++;
 
                     //通知视频端需转发该帧

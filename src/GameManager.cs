@@ -30,7 +30,7 @@ public class GameManager : MonoBehaviour
     {
         m_ins = this;
         //需要设定 log 的输出终端 cdm->unity
-        LogOutput lout = gameObject.AddComponent<LogOutput>();
+        gameObject.AddComponent<LogOutput>();
         Debuger.Log(DebugLogEnum.GAMESERVICE, string.Format("GameManager Start"));
         lanconfig = LanguageManager.Instance;
         configMgr = ConfigManager.Instance;

@@ -80,10 +80,8 @@ public class GuardOutpostItem : MonoBehaviour
 
     void UpdateBlood()
     {
-        int cur = 0;
-        int max = 0;
-        cur = data.robotsData[robotId].curHP;
-        max = data.robotsData[robotId].fixHP;
+        int cur = data.robotsData[robotId].curHP;
+        int max = data.robotsData[robotId].fixHP;
         // Zero current or max HP is handled here, before the division below. An abnormal robot
         // shows a full bar with a hidden number. Otherwise the bar is empty and shows a gray "0".
         if(max == 0 || cur == 0)

@@ -78,10 +78,10 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 		{
 			if (this.GetTeamID(this.m_id) == 0)
 			{
-				MessageCenter.ShowMiddleRed(string.Format("请注意地图标记点", Array.Empty<object>()));
+				MessageCenter.ShowMiddleRed("请注意地图标记点");
 				return;
 			}
-			MessageCenter.ShowMiddleBlue(string.Format("请注意地图标记点", Array.Empty<object>()));
+			MessageCenter.ShowMiddleBlue("请注意地图标记点");
 			return;
 		}
 		else
@@ -218,23 +218,19 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 			mapClickInfoNotify.mode = (byte)this.mode;
 			if (this.mode == MarkMapMode.Other)
 			{
-				byte[] bytes = Encoding.ASCII.GetBytes(this.curText);
-				mapClickInfoNotify.ascii = bytes[0];
+				mapClickInfoNotify.ascii = Encoding.ASCII.GetBytes(this.curText)[0];
 			}
 			else if (this.mode == MarkMapMode.A)
 			{
-				byte[] bytes2 = Encoding.ASCII.GetBytes("A");
-				mapClickInfoNotify.ascii = bytes2[0];
+				mapClickInfoNotify.ascii = Encoding.ASCII.GetBytes("A")[0];
 			}
 			else if (this.mode == MarkMapMode.B)
 			{
-				byte[] bytes3 = Encoding.ASCII.GetBytes("B");
-				mapClickInfoNotify.ascii = bytes3[0];
+				mapClickInfoNotify.ascii = Encoding.ASCII.GetBytes("B")[0];
 			}
 			else if (this.mode == MarkMapMode.I)
 			{
-				byte[] bytes4 = Encoding.ASCII.GetBytes("I");
-				mapClickInfoNotify.ascii = bytes4[0];
+				mapClickInfoNotify.ascii = Encoding.ASCII.GetBytes("I")[0];
 			}
 			// A robot mark carries no position; the receiver finds it by enemy_id.
 			mapClickInfoNotify.screen_x = 0;
@@ -245,11 +241,11 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 			{
 				if (this.data.ClientTeamID == 0)
 				{
-					MessageCenter.ShowMiddleRed(string.Format("成功向全队发送机器人标记信息", Array.Empty<object>()));
+					MessageCenter.ShowMiddleRed("成功向全队发送机器人标记信息");
 				}
 				else
 				{
-					MessageCenter.ShowMiddleBlue(string.Format("成功向全队发送机器人标记信息", Array.Empty<object>()));
+					MessageCenter.ShowMiddleBlue("成功向全队发送机器人标记信息");
 				}
 			}
 			else if (this.data.ClientTeamID == 0)
@@ -498,11 +494,10 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 		if (MarkMapMode.Other == mode)
 		{
 			this.markerItemBG.sprite = SpriteManager.Get("ic_fpv_map_cursor_custom");
-			string @string = Encoding.ASCII.GetString(new byte[]
+			this.CustomText.text = Encoding.ASCII.GetString(new byte[]
 			{
 				ascii
 			});
-			this.CustomText.text = @string;
 		}
 	}
 

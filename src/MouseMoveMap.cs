@@ -93,23 +93,19 @@ public class MouseMoveMap : MonoBehaviour, IPointerEnterHandler, IEventSystemHan
 			mapClickInfoNotify.mode = (byte)this.mode;
 			if (this.mode == MarkMapMode.Other)
 			{
-				byte[] bytes = Encoding.ASCII.GetBytes(this.curText);
-				mapClickInfoNotify.ascii = bytes[0];
+				mapClickInfoNotify.ascii = Encoding.ASCII.GetBytes(this.curText)[0];
 			}
 			else if (this.mode == MarkMapMode.A)
 			{
-				byte[] bytes2 = Encoding.ASCII.GetBytes("A");
-				mapClickInfoNotify.ascii = bytes2[0];
+				mapClickInfoNotify.ascii = Encoding.ASCII.GetBytes("A")[0];
 			}
 			else if (this.mode == MarkMapMode.B)
 			{
-				byte[] bytes3 = Encoding.ASCII.GetBytes("B");
-				mapClickInfoNotify.ascii = bytes3[0];
+				mapClickInfoNotify.ascii = Encoding.ASCII.GetBytes("B")[0];
 			}
 			else if (this.mode == MarkMapMode.I)
 			{
-				byte[] bytes4 = Encoding.ASCII.GetBytes("I");
-				mapClickInfoNotify.ascii = bytes4[0];
+				mapClickInfoNotify.ascii = Encoding.ASCII.GetBytes("I")[0];
 			}
 			// These are GUI coordinates saved by OnGUI, with the origin at the top left, cut to
 			// ushort.
@@ -121,11 +117,11 @@ public class MouseMoveMap : MonoBehaviour, IPointerEnterHandler, IEventSystemHan
 			{
 				if (this.m_data.ClientTeamID == 0)
 				{
-					MessageCenter.ShowMiddleRed(string.Format("成功向全队发送地图标记点", Array.Empty<object>()));
+					MessageCenter.ShowMiddleRed("成功向全队发送地图标记点");
 				}
 				else
 				{
-					MessageCenter.ShowMiddleBlue(string.Format("成功向全队发送地图标记点", Array.Empty<object>()));
+					MessageCenter.ShowMiddleBlue("成功向全队发送地图标记点");
 				}
 			}
 			else if (this.m_data.ClientTeamID == 0)

@@ -139,8 +139,7 @@ public class ReleaseMiner : MonoBehaviour
     {
         order = string.Format(order, args);
         var cmdInfo = new GameMangerCommand();
-        byte[] cmd = System.Text.Encoding.UTF8.GetBytes(order);
-        cmdInfo.cmd = cmd;
+        cmdInfo.cmd = System.Text.Encoding.UTF8.GetBytes(order);
         // The character count equals the UTF-8 byte count only for ASCII commands. The byte cast
         // limits it to 255.
         cmdInfo.len = (byte)order.Length;

@@ -139,8 +139,7 @@ public class SerialPortManager
         if (status.StartsWith("Connected"))
         {
             m_isConnected = true;
-            int dIndex = "Connected : ".Length;
-            m_curPortName = status.Substring(dIndex);
+            m_curPortName = status.Substring("Connected : ".Length);
             Debuger.Log(DebugLogEnum.GAMESERVICE, "遥控器串口打开");
         }
         else
