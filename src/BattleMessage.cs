@@ -326,12 +326,12 @@ public class BattleMessage: MonoBehaviour {
         var packet = (RobotDeathNotify)ev.proto;
         // Only a dart-system removal for the client's own team is shown: id 8 for team 0, id 108
         // for team 1, with reason 10. All other deaths are ignored.
-        if (packet.robotid_death == 8 && packet.deathReason == 10 && data.ClientTeamID == 0)
+        if (packet.robotid_death == (int)RobotCode.Red_Dart && packet.deathReason == 10 && data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)
         {
             AppendMessage("飞镖系统因严重违规被罚下", MessageColorType.Red);
             return;
         }
-        if (packet.robotid_death == 108 && packet.deathReason == 10 && data.ClientTeamID == 1)
+        if (packet.robotid_death == (int)RobotCode.Blue_Dart && packet.deathReason == 10 && data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_BLUE)
         {
             AppendMessage("飞镖系统因严重违规被罚下", MessageColorType.Red);
             return;
@@ -574,13 +574,13 @@ public class BattleMessage: MonoBehaviour {
                     int camp = Int32.Parse(sArray[0]);
                     // Camp 0 is the red base getting the buff, so the banner credits the opposite
                     // side's hero.
-                    if (camp == 0)
+                    if (camp == (int)RobotCamp.Red)
                     {
                         AppendMessage($"红方基地获得10秒的42mm弹丸100%防御增益", MessageColorType.White);
                         MessageCenter.ShowMiddleBlue(
                             $"蓝方英雄狙击红方基地，造成2.5倍伤害");
                     }
-                    else if (camp == 1)
+                    else if (camp == (int)RobotCamp.Blue)
                     {
                         AppendMessage($"蓝方基地获得10秒的42mm弹丸100%防御增益", MessageColorType.White);
                         MessageCenter.ShowMiddleRed(
@@ -592,11 +592,11 @@ public class BattleMessage: MonoBehaviour {
                 {
                     int teamId = Int32.Parse(sArray[0]);
                     int numR = Int32.Parse(sArray[1]);
-                    if (teamId == 0)
+                    if (teamId == (int)RobotCamp.Red)
                     {
                         MessageCenter.ShowMiddleRed($"红方点亮支架*{numR}，获得攻击力增益");
                     }
-                    else if (teamId == 1)
+                    else if (teamId == (int)RobotCamp.Blue)
                     {
                         MessageCenter.ShowMiddleBlue($"蓝方点亮支架*{numR}，获得攻击力增益");
                     }

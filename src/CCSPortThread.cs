@@ -252,7 +252,7 @@ public class CCSPortThread : WorkerThread
             OnCheckDeviceNodes();
             keybd_Times = 0;
             control_Times = 0;
-            if (ClientDataManager.Instance.LoginStatus == 1)
+            if (ClientDataManager.Instance.LoginStatus == (int)ConnectStatus.Logined)
             {
                 SendCustomControlDataLen();
             }
@@ -639,8 +639,8 @@ public class CCSPortThread : WorkerThread
         header.receiver.Moudle_Id = (byte)recv_id;
         //发送者
         header.sender = new BRIREREL_PRO_MOUDLE_T();
-        header.sender.Moudle_Type = 10;
-        header.sender.Moudle_Id = 4;
+        header.sender.Moudle_Type = VideoSerialPortThread.CLIENT_TYPE;
+        header.sender.Moudle_Id = VideoSerialPortThread.CLIENT_ID;
 
         header.cmd_type = new BRIREREL_PRO_CMD_TYPE_T();
         header.cmd_type.Cmd_Type = 0;

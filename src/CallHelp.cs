@@ -283,7 +283,7 @@ public class CallHelp : MonoBehaviour
         // Closes an open confirm panel if the game is not in the GAME state, the login status is
         // not 1, the robot has left or been removed, or the call was disabled.
         if(!m_data.rdata.robotStatus.connState || !m_data.rdata.robotStatus.joinState || m_data.GameProgressStatus != (byte)GameStatusEnum.GAME ||
-           m_data.LoginStatus != 1 || !m_data.rdata.robotStatus.survivalState || !cancallhelp)
+           m_data.LoginStatus != (int)ConnectStatus.Logined || !m_data.rdata.robotStatus.survivalState || !cancallhelp)
         {
             if (Check.activeSelf)
             {

@@ -284,7 +284,7 @@ public class ExchangePanel2023 : MonoBehaviour
     /// </summary>
     public int GetExchangeRobotID()
     {
-        if (m_data.ClientTeamID == 0)
+        if (m_data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)
             return 13;
 
         return 113;
@@ -486,7 +486,7 @@ public class Exchange2023StatusInit : ExchangeBaseStatus2023
     /// </summary>
     public override void DoUpdate()
     {
-        if (parent.m_data.LoginStatus != 1)
+        if (parent.m_data.LoginStatus != (int)ConnectStatus.Logined)
         {
             parent.p1_label.text = "客户端未登录，无法兑换";
             parent.p1_h_bg.sprite = parent.h_unable;
@@ -742,7 +742,7 @@ public class Exchange2023StatusResult : ExchangeBaseStatus2023
         parent.SetPanel(5);
         // Types 1 and 2 are successes, 0 and 255 failures. Any other type leaves p5's texts
         // unchanged from the last result.
-        if (parent.result_ore_type == 1 || parent.result_ore_type == 2)
+        if (parent.result_ore_type == (int)MineralCode.Gold || parent.result_ore_type == (int)MineralCode.Silver)
         {
             parent.p5_tip1.text = diffculty[parent.result_level] + ore_type_str[parent.result_ore_type] + "兑换成功";
             parent.p5_tip2.text = "金币+" + parent.value;

@@ -104,10 +104,10 @@ public class GainPoint : MonoBehaviour
         else
         {
             SetNormal();
-            redEnergyLable.text = m_data.teamInfos[0].gainPointData.ToString();
-            blueEnergyLable.text = m_data.teamInfos[1].gainPointData.ToString();
-            redBloodPackNumLable.text = m_data.teamInfos[0].bloodPackNum.ToString();
-            blueBloodPackNumLable.text = m_data.teamInfos[1].bloodPackNum.ToString();
+            redEnergyLable.text = m_data.teamInfos[RobotCampType.ROBOT_CAMP_TYPE_RED].gainPointData.ToString();
+            blueEnergyLable.text = m_data.teamInfos[RobotCampType.ROBOT_CAMP_TYPE_BLUE].gainPointData.ToString();
+            redBloodPackNumLable.text = m_data.teamInfos[RobotCampType.ROBOT_CAMP_TYPE_RED].bloodPackNum.ToString();
+            blueBloodPackNumLable.text = m_data.teamInfos[RobotCampType.ROBOT_CAMP_TYPE_BLUE].bloodPackNum.ToString();
             // Ceiling rounds partial seconds up, so 4.2 shows "5S". The label clears only once the
             // cooldown rounds to 0.
             gainponitcooltime = (int)Math.Ceiling(m_data.中心增益点冷却时间);
@@ -120,8 +120,8 @@ public class GainPoint : MonoBehaviour
             }
 
             // Energy is read as a percentage of the bar width, so 45 gives a scale of 0.45.
-            float redbarscale = m_data.teamInfos[0].gainPointData / 100f;
-            float bluebarscale = m_data.teamInfos[1].gainPointData / 100f;
+            float redbarscale = m_data.teamInfos[RobotCampType.ROBOT_CAMP_TYPE_RED].gainPointData / 100f;
+            float bluebarscale = m_data.teamInfos[RobotCampType.ROBOT_CAMP_TYPE_BLUE].gainPointData / 100f;
             redBar.rectTransform.localScale = new Vector2(redbarscale, 1);
             blueBar.rectTransform.localScale = new Vector2(bluebarscale, 1);
         }

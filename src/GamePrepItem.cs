@@ -27,7 +27,7 @@ public class GamePrepItem : MonoBehaviour
         data = ClientDataManager.Instance;
         // If the widget appears in the middle of a self-check, the fill resumes from the elapsed
         // game time instead of from zero.
-        if(data.GameProgressStatus == 3)
+        if(data.GameProgressStatus == (int)GameProgressDef.SELF_CHECK)
         {
             selfCheckTime = data.GamePassTime;
         }
@@ -40,7 +40,7 @@ public class GamePrepItem : MonoBehaviour
 
     void DoUpdate()
     {
-        if(data.GameProgressStatus == 2)
+        if(data.GameProgressStatus == (int)GameProgressDef.PREPARE)
         {
             if (data.isPaused)
                 UpdatePaused();
@@ -49,7 +49,7 @@ public class GamePrepItem : MonoBehaviour
 
             mask.gameObject.SetActive(false);
         }
-        else if(data.GameProgressStatus == 3)
+        else if(data.GameProgressStatus == (int)GameProgressDef.SELF_CHECK)
         {
             mask.gameObject.SetActive(true);
             if (data.isPaused)

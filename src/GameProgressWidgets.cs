@@ -29,7 +29,7 @@ public class GameProgressWidgets : MonoBehaviour
     void Update()
     {
         // 本机机器人的数据 (robotType) 在登录后的同步里才到, 到了再按机器人类型创建
-        bool logined = m_data.LoginStatus == 1 && m_data.rdata.robotType != 0;
+        bool logined = m_data.LoginStatus == (int)ConnectStatus.Logined && m_data.rdata.robotType != 0;
         if (logined && hud.Count == 0)
         {
             CreateHud();

@@ -143,7 +143,7 @@ public class GuardOutpostItem : MonoBehaviour
     /// </summary>
     void UpdateGuardLogic()
     {
-        if(data.robotsData[robotId].robotType != 4)
+        if(data.robotsData[robotId].robotType != (int)RobotType.Guard)
         {
             return;
         }
@@ -230,7 +230,7 @@ public class GuardOutpostItem : MonoBehaviour
 
     void UpdateOutpostLogic()
     {
-        if(data.robotsData[robotId].robotType != 8)
+        if(data.robotsData[robotId].robotType != (int)RobotType.Outpost)
         {
             return;
         }
@@ -330,7 +330,7 @@ public class GuardOutpostItem : MonoBehaviour
         if (!data.robotsData[robotId].robotStatus.joinState
             || !data.robotsData[robotId].robotStatus.connState
             || (!data.robotsData[robotId].robotStatus.survivalState
-                && data.robotsData[robotId].robotStatus.deathSubState == 10))
+                && data.robotsData[robotId].robotStatus.deathSubState == (int)DeathSubState.Ban))
         {
             return true;
         }
@@ -347,7 +347,7 @@ public class GuardOutpostItem : MonoBehaviour
         {
             key = "offline";
         }
-        else if (!data.robotsData[id].robotStatus.survivalState && data.robotsData[id].robotStatus.deathSubState == 10)
+        else if (!data.robotsData[id].robotStatus.survivalState && data.robotsData[id].robotStatus.deathSubState == (int)DeathSubState.Ban)
         {
             key = "sendoff";
         }

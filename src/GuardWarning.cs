@@ -50,8 +50,8 @@ public class GuardWarning : MonoBehaviour
         // assigned only on change.
         display = 1;
         if (isCountDownActive == 0) display = 0;
-        if (m_data.LoginStatus != 1) display = 0;
-        if (m_data.GameProgressStatus != 5) display = 0;
+        if (m_data.LoginStatus != (int)ConnectStatus.Logined) display = 0;
+        if (m_data.GameProgressStatus != (int)GameStatus.Playing) display = 0;
         if (m_data.ClientUserID != 46 && m_data.ClientUserID != 56) display = 0;
         if (c.alpha != display)
         {
@@ -61,12 +61,12 @@ public class GuardWarning : MonoBehaviour
         string tipsstr = "距离扣除基地虚拟护盾值";
         // The tip switches once the client team's shield is at or below 0. Team ids other than 0
         // and 1 keep the default text.
-        if (ClientDataManager.Instance.ClientTeamID == 0)
+        if (ClientDataManager.Instance.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)
         {
             if (m_data.baseShield.redShield <= 0)
                 tipsstr = "距离基地护甲展开";
         }
-        else if (ClientDataManager.Instance.ClientTeamID == 1)
+        else if (ClientDataManager.Instance.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_BLUE)
         {
             if (m_data.baseShield.blueShield <= 0)
                 tipsstr = "距离基地护甲展开";

@@ -142,7 +142,7 @@ public class HeroAddBullets : MonoBehaviour
     {
         // The checks run in order: session and phase, then quota, then coins, then a recent
         // failure. The first match disables every button.
-        if (m_data.LoginStatus != 1 || Check.activeSelf || m_data.GameProgressStatus != 5)
+        if (m_data.LoginStatus != (int)ConnectStatus.Logined || Check.activeSelf || m_data.GameProgressStatus != (int)GameStatus.Playing)
         {
             SetButtonEnable(Add5, false);
             SetButtonEnable(Add10, false);
@@ -294,7 +294,7 @@ public class HeroAddBullets : MonoBehaviour
     {
         // Only failed results (result 0) for this robot and exchange item 1 raise the failure
         // flag.
-        if(exEvent.robotid == m_data.rdata.robotID && exEvent.exchangeItem == 1 && exEvent.result == 0)
+        if(exEvent.robotid == m_data.rdata.robotID && exEvent.exchangeItem == 1 && exEvent.result == (int)ExchangeResult.Unknown)
         {
             isFail = true;
         }

@@ -122,7 +122,7 @@ public class MessageListener : MonoBehaviour {
             // silent here.
             if (Mathf.Floor(updateHitSpan) >= NetControlCode.MessageCD)
             {
-                if (data.ClientTeamID == 0 && hit.robot_id == (int) RobotCode.Red_Base)
+                if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED && hit.robot_id == (int) RobotCode.Red_Base)
                 {
                     updateHitSpan = 0;
                     MessageCenter.ShowMiddleRed(LanguageManager.GetString(StringCode.Message_RedBaseBehit));
@@ -130,7 +130,7 @@ public class MessageListener : MonoBehaviour {
                     // 0 is red and 1 is blue, matching the ClientTeamID checks above.
                     notifier.SendEvent(new UIBaseBeHitEvent(0));
                 }
-                else if (data.ClientTeamID == 1 && hit.robot_id == (int)RobotCode.Blue_Base)
+                else if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_BLUE && hit.robot_id == (int)RobotCode.Blue_Base)
                 {
                     updateHitSpan = 0;
                     MessageCenter.ShowMiddleBlue(LanguageManager.GetString(StringCode.Message_BlueBaseBehit));

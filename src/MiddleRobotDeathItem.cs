@@ -50,7 +50,7 @@ public class MiddleRobotDeathItem : MonoBehaviour
         message.text = msg;
         data = ClientDataManager.Instance;
         // Here the colour follows the left robot's team.
-        if (GetTeamID(leftId) == 0)
+        if (GetTeamID(leftId) == (int)TeamCode.RED)
         {
             background.sprite = SpriteManager.Get("message_red");
         }
@@ -114,11 +114,11 @@ public class MiddleRobotDeathItem : MonoBehaviour
         {
             typename = "outpost";
         }
-        if (data.robotsData[robotid].robotType == 5)
+        if (data.robotsData[robotid].robotType == (int)RobotType.Unmanned)
         {
             typename = "airplane";
         }
-        if (data.robotsData[robotid].robotType == 6)
+        if (data.robotsData[robotid].robotType == (int)RobotTypeCode.Robot_Type_Dart)
         {
             typename = "launcher";
         }

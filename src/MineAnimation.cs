@@ -136,7 +136,7 @@ public class MineAnimation : MonoBehaviour
         // same.
         img.color = Color.white;
         // Type 1 is gold; any other type is shown as silver.
-        if (type == 1)
+        if (type == (int)MineralCode.Gold)
         {
             img.sprite = SpriteManager.Get("ic_gold mine@2x");
         }
@@ -145,7 +145,7 @@ public class MineAnimation : MonoBehaviour
             img.sprite = SpriteManager.Get("ic_Silver Mine@2x");
         }
         txt.text = "+" + val;
-        if (type == 1)
+        if (type == (int)MineralCode.Gold)
         {
             txt.color = gold;
         }

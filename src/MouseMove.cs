@@ -138,7 +138,7 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 	private void ButtonLeftClick()
 	{
 		// Only robot type 5 picks recipients, and only while the overview map is shown.
-		if (this.data.rdata.robotType != 5)
+		if (this.data.rdata.robotType != (int)RobotType.Unmanned)
 		{
 			return;
 		}
@@ -172,7 +172,7 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 
 	private void ButtonRightClick()
 	{
-		if (this.data.rdata.robotType != 5)
+		if (this.data.rdata.robotType != (int)RobotType.Unmanned)
 		{
 			return;
 		}
@@ -239,7 +239,7 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 			mapClickInfoNotify.map_y = 0f;
 			if (mapClickInfoNotify.isSendAll == 1)
 			{
-				if (this.data.ClientTeamID == 0)
+				if (this.data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)
 				{
 					MessageCenter.ShowMiddleRed("成功向全队发送机器人标记信息");
 				}
@@ -248,7 +248,7 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 					MessageCenter.ShowMiddleBlue("成功向全队发送机器人标记信息");
 				}
 			}
-			else if (this.data.ClientTeamID == 0)
+			else if (this.data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)
 			{
 				string recipients = "";
 				for (int j = 0; j < MapMarkData.Instance.GetOwnSideCount(); j++)
@@ -286,7 +286,7 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 
 	public void OnPointerEnter(PointerEventData eventData)
 	{
-		if (this.data.rdata.robotType != 5)
+		if (this.data.rdata.robotType != (int)RobotType.Unmanned)
 		{
 			return;
 		}
@@ -317,7 +317,7 @@ public class MouseMove : MonoBehaviour, IPointerEnterHandler, IEventSystemHandle
 		{
 			return;
 		}
-		if (this.data.rdata.robotType != 5)
+		if (this.data.rdata.robotType != (int)RobotType.Unmanned)
 		{
 			return;
 		}

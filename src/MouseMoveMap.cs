@@ -115,7 +115,7 @@ public class MouseMoveMap : MonoBehaviour, IPointerEnterHandler, IEventSystemHan
 			mapClickInfoNotify.map_y = this.ChangeYToMap(this.cur_position_y);
 			if (mapClickInfoNotify.isSendAll == 1)
 			{
-				if (this.m_data.ClientTeamID == 0)
+				if (this.m_data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)
 				{
 					MessageCenter.ShowMiddleRed("成功向全队发送地图标记点");
 				}
@@ -124,7 +124,7 @@ public class MouseMoveMap : MonoBehaviour, IPointerEnterHandler, IEventSystemHan
 					MessageCenter.ShowMiddleBlue("成功向全队发送地图标记点");
 				}
 			}
-			else if (this.m_data.ClientTeamID == 0)
+			else if (this.m_data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)
 			{
 				string recipients = "";
 				for (int j = 0; j < MapMarkData.Instance.GetOwnSideCount(); j++)

@@ -36,7 +36,7 @@ public class ReleaseMiner : MonoBehaviour
     {
         CurrentProgress data = (CurrentProgress)ev.proto;
         // count resets only when progress 5 arrives, allowing two releases again.
-        if (data.curProgress == 5)
+        if (data.curProgress == (int)GameStatus.Playing)
         {
             count = 0;
         }
@@ -73,7 +73,7 @@ public class ReleaseMiner : MonoBehaviour
             UPressedCountTimer = 0;
         }
         // The early returns stop U from opening the box outside progress 5 or after both releases.
-        if (m_data.GameProgressStatus != 5)
+        if (m_data.GameProgressStatus != (int)GameStatus.Playing)
         {
             tip.text = "比赛未开始，无法使用";
             bg.sprite = Unable;
@@ -124,7 +124,7 @@ public class ReleaseMiner : MonoBehaviour
     private void CheckGameStatus()
     {
         //比赛状态发生变化，关闭界面
-        if (m_data.rdata.robotStatus.connState == false || m_data.rdata.robotStatus.joinState == false || m_data.GameProgressStatus != (int)GameStatus.Playing || m_data.LoginStatus != 1
+        if (m_data.rdata.robotStatus.connState == false || m_data.rdata.robotStatus.joinState == false || m_data.GameProgressStatus != (int)GameStatus.Playing || m_data.LoginStatus != (int)ConnectStatus.Logined
             || m_data.rdata.robotStatus.survivalState == false)
         {
             if (Check.activeSelf == true)

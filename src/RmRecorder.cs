@@ -452,8 +452,8 @@ public class RmRecorder : MonoSingleton<RmRecorder>
     {
         string currtime = DateTime.Now.ToString("yyyy-MM-dd HH_mm_ss ");
 
-        string redTeam = BattleData.teamInfos[0].college_name;
-        string blueteam = BattleData.teamInfos[1].college_name;
+        string redTeam = BattleData.teamInfos[RobotCampType.ROBOT_CAMP_TYPE_RED].college_name;
+        string blueteam = BattleData.teamInfos[RobotCampType.ROBOT_CAMP_TYPE_BLUE].college_name;
 #pragma warning disable CA1820 // Test for empty strings using string length
         if (redTeam == null || redTeam == "")
             redTeam = "red_college";
@@ -464,13 +464,13 @@ public class RmRecorder : MonoSingleton<RmRecorder>
         string roundinfo = " 第" + BattleData.currentRound + "OF" + BattleData.totalRound + "局 ";
 
         string myself = "N";
-        if (BattleData.ClientTeamID == 0)
+        if (BattleData.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)
         {
             myself = "R";
             myself += BattleData.rdata.robotID.ToString();
 
         }
-        else if (BattleData.ClientTeamID == 1)
+        else if (BattleData.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_BLUE)
         {
             myself = "B";
             myself += (BattleData.rdata.robotID - 100).ToString();

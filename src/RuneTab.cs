@@ -130,7 +130,7 @@ public class RuneTab : MonoBehaviour
     /// </summary>
     private void Init()
     {
-        if (m_data.ClientTeamID == 0)
+        if (m_data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)
         {
             rune.sprite = SpriteManager.Get("rune_tab_red");
             title.GetComponent<Outline>().effectColor = new Color(178f / 255, 89f / 255, 86f / 255);

@@ -111,7 +111,7 @@ public class SettingPanel_Login : MonoBehaviour
 
     private void OnBtnClick_Login()
     {
-        if (data.LoginStatus != 1)
+        if (data.LoginStatus != (int)ConnectStatus.Logined)
         {
             // Options 0–6 give codes 1–7 and 7–13 give 101–107, the inverse of the read in Start.
             // Names exist only for 1–6 and 101–106; any other code sends an empty name.

@@ -79,7 +79,7 @@ public class SettingPanel_Performance : MonoBehaviour
     {
         CurrentProgress proto = (CurrentProgress)ev.proto;
         m_data.GameProgressStatus = proto.curProgress;
-        if (proto.curProgress == 5)
+        if (proto.curProgress == (int)GameStatus.Playing)
         {
             SetPerformance();
             return;
@@ -102,7 +102,7 @@ public class SettingPanel_Performance : MonoBehaviour
         }
         // Type 2 gets three chassis options and every other type gets five. The list positions
         // must match the cases in OnChangeChassis.
-        if (m_data.rdata.robotType == 2)
+        if (m_data.rdata.robotType == (int)RobotType.Hero)
         {
             this.Chassis.ClearOptions();
             this.Chassis.AddOptions(new List<Dropdown.OptionData>() {
@@ -136,18 +136,18 @@ public class SettingPanel_Performance : MonoBehaviour
         {
             return;
         }
-        if (m_data.LoginStatus != 1)
+        if (m_data.LoginStatus != (int)ConnectStatus.Logined)
         {
             return;
         }
-        if (m_data.rdata.robotType != 2 && m_data.rdata.robotType != 1)
+        if (m_data.rdata.robotType != (int)RobotType.Hero && m_data.rdata.robotType != (int)RobotType.Villain)
         {
             return;
         }
         string actionstr = "";
         // At progress 5 the choices lock. Any label other than 初始设置 becomes the only option of a
         // non-interactable dropdown, so index 0 is that label. 初始设置 stays editable.
-        if (m_data.GameProgressStatus == 5)
+        if (m_data.GameProgressStatus == (int)GameStatus.Playing)
         {
             //底盘性能
             actionstr = UserIDConvertor.GetGB2312FromBase64(m_data.rdata.performance.data[0].性能类型);
@@ -327,7 +327,7 @@ public class SettingPanel_Performance : MonoBehaviour
     private void OnChangeShoot1(int arg0)
     {
         //设置位机器人类型不计入
-        if (m_data.rdata.robotType != 1 && m_data.rdata.robotType != 2)
+        if (m_data.rdata.robotType != (int)RobotType.Villain && m_data.rdata.robotType != (int)RobotType.Hero)
         {
             Debuger.LogFormat(DebugLogEnum.GAMESERVICE, "该机器人类型无法设置枪口 机器人类型{0}", m_data.rdata.robotType);
             return;
@@ -363,7 +363,7 @@ public class SettingPanel_Performance : MonoBehaviour
         protoReq.clientid = m_data.rdata.robotID;
         protoReq.性能类型 = UserIDConvertor.GetBase64FromStr(type);
         // The calibre follows the robot type: type 2 sends 42mm and type 1 sends 17mm.
-        if (m_data.rdata.robotType == 2)
+        if (m_data.rdata.robotType == (int)RobotType.Hero)
         {
             protoReq.目标类型 = UserIDConvertor.GetBase64FromStr("42mm");
         }
@@ -385,7 +385,7 @@ public class SettingPanel_Performance : MonoBehaviour
     private void OnChangeShoot2(int arg0)
     {
         //设置位机器人类型不计入
-        if (m_data.rdata.robotType != 1 && m_data.rdata.robotType!=2)
+        if (m_data.rdata.robotType != (int)RobotType.Villain && m_data.rdata.robotType!=(int)RobotType.Hero)
         {
             Debuger.LogFormat(DebugLogEnum.GAMESERVICE, "该机器人类型无法设置枪口 机器人类型{0}", m_data.rdata.robotType);
             return;
@@ -432,7 +432,7 @@ public class SettingPanel_Performance : MonoBehaviour
     void OnChangeChassis(int arg0)
     {
         //设置位机器人类型不计入
-        if (m_data.rdata.robotType != 1 && m_data.rdata.robotType != 2)
+        if (m_data.rdata.robotType != (int)RobotType.Villain && m_data.rdata.robotType != (int)RobotType.Hero)
         {
             Debuger.LogFormat(DebugLogEnum.GAMESERVICE, "该机器人类型无法设置底盘 机器人类型{0}", m_data.rdata.robotType);
             return;
@@ -467,7 +467,7 @@ public class SettingPanel_Performance : MonoBehaviour
         protoReq.clientid = m_data.rdata.robotID;
         protoReq.性能类型 = UserIDConvertor.GetBase64FromStr(type);
         // The chassis target is 英雄 for type 2 and 步兵 otherwise. 是否设置副武器 is left at its default.
-        if (m_data.rdata.robotType == 2)
+        if (m_data.rdata.robotType == (int)RobotType.Hero)
         {
             protoReq.目标类型 = UserIDConvertor.GetBase64FromStr("英雄");
         }
@@ -483,9 +483,9 @@ public class SettingPanel_Performance : MonoBehaviour
     {
         // Only robot types 1 and 2 can edit. m_active records the last applied state, so the
         // dropdowns change only when that state flips, not every frame.
-        if (m_data.rdata.robotType == 2 || m_data.rdata.robotType == 1)
+        if (m_data.rdata.robotType == (int)RobotType.Hero || m_data.rdata.robotType == (int)RobotType.Villain)
         {
-            if (m_active && m_data.LoginStatus != 1)
+            if (m_active && m_data.LoginStatus != (int)ConnectStatus.Logined)
             {
                 m_active = false;
                 this.ChassisText.color = gray;
@@ -497,7 +497,7 @@ public class SettingPanel_Performance : MonoBehaviour
             }
             // Re-enabling restores interactivity and colours, then rebuilds the options from current
             // data as OnEnable does.
-            if (!m_active && m_data.LoginStatus == 1)
+            if (!m_active && m_data.LoginStatus == (int)ConnectStatus.Logined)
             {
                 m_active = true;
                 this.ChassisText.color = white;
@@ -592,7 +592,7 @@ public class SettingPanel_Performance : MonoBehaviour
     public void EnableDropDownChassis(Dropdown dp)
     {
         dp.ClearOptions();
-        if (m_data.rdata.robotType == 2)
+        if (m_data.rdata.robotType == (int)RobotType.Hero)
         {
             dp.AddOptions(new List<Dropdown.OptionData>(){
                     new Dropdown.OptionData("初始设置"),
@@ -630,7 +630,7 @@ public class SettingPanel_Performance : MonoBehaviour
         dp.ClearOptions();
         // The three-option list depends on the GameObject being named Shoot1Op. Renaming it gives
         // type 2 the five-option list.
-        if (m_data.rdata.robotType == 2 && dp.name == "Shoot1Op")
+        if (m_data.rdata.robotType == (int)RobotType.Hero && dp.name == "Shoot1Op")
         {
             dp.ClearOptions();
             dp.AddOptions(new List<Dropdown.OptionData>(){

@@ -80,7 +80,7 @@ public class StatusbarItem : MonoBehaviour
 		updateTimeSpan = 0.0f;
 		buffgrid.InitId(data.rdata.robotID);
 		// Only a LoginStatus of 1 counts as online. Any other value shows the empty offline bar.
-		if (data.LoginStatus != 1)
+		if (data.LoginStatus != (int)ConnectStatus.Logined)
 		{
 			UpdateOffline();
 			return;
@@ -93,12 +93,12 @@ public class StatusbarItem : MonoBehaviour
 	{
 
 		// Team 0 is red and team 1 is blue. Any other team ID leaves the avatar as it was.
-		if (data.ClientTeamID == 0)
+		if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)
 		{
 			avatar.sprite = SpriteManager.Get("red_statusbar_avatar_empty");
 		}
 
-		if (data.ClientTeamID == 1)
+		if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_BLUE)
 		{
 			avatar.sprite = SpriteManager.Get("blue_statusbar_avatar_empty");
 		}
@@ -148,27 +148,27 @@ public class StatusbarItem : MonoBehaviour
 	{
 		string prefix = "";
 		string type = "";
-		if (data.ClientTeamID == 0)
+		if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)
 		{
 			prefix = "red";
 		}
 
-		if (data.ClientTeamID == 1)
+		if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_BLUE)
 		{
 			prefix = "blue";
 		}
 
-		if (data.rdata.robotType == 2)
+		if (data.rdata.robotType == (int)RobotType.Hero)
 		{
 			type = "hero";
 		}
 
-		if (data.rdata.robotType == 1)
+		if (data.rdata.robotType == (int)RobotType.Villain)
 		{
 			type = "infantry";
 		}
 
-		if (data.rdata.robotType == 3)
+		if (data.rdata.robotType == (int)RobotType.Engineer)
 		{
 			// The sprite key is requested exactly as spelled, so changing the spelling changes
 			// which sprite is looked up.
@@ -189,7 +189,7 @@ public class StatusbarItem : MonoBehaviour
 	/// </summary>
 	private void UpdateLevelExp()
 	{
-		if (data.rdata.robotType == 2 || data.rdata.robotType == 1)
+		if (data.rdata.robotType == (int)RobotType.Hero || data.rdata.robotType == (int)RobotType.Villain)
 		{
 			if (!exp.IsActive())
 			{
@@ -207,12 +207,12 @@ public class StatusbarItem : MonoBehaviour
 			}
 			string prefix = "";
 			string num = "";
-			if (data.ClientTeamID == 0)
+			if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)
 			{
 				prefix = "red";
 			}
 
-			if (data.ClientTeamID == 1)
+			if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_BLUE)
 			{
 				prefix = "blue";
 			}
@@ -346,7 +346,7 @@ public class StatusbarItem : MonoBehaviour
 		}
 
 		// Type 3 always shows a white, native-size bar and skips buffer colouring.
-		if (data.rdata.robotType == 3)
+		if (data.rdata.robotType == (int)RobotType.Engineer)
 		{
 			engry.color = Color.white;
 			cacheValue.color = Color.white;
@@ -434,7 +434,7 @@ public class StatusbarItem : MonoBehaviour
 
 		// Red reads ammunition from supply slot 1 and blue from slot 3. Counts of 50 or fewer show
 		// in red.
-		if (data.ClientTeamID == 0)
+		if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)
 		{
 			bullets.text = "" + data.supplyStatus[1].usableBullets;
 
@@ -463,7 +463,7 @@ public class StatusbarItem : MonoBehaviour
 			}
 		}
 
-		if (data.ClientTeamID == 1)
+		if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_BLUE)
 		{
 			bullets.text = "" + data.supplyStatus[3].usableBullets;
 

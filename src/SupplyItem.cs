@@ -153,8 +153,7 @@ public class SupplyDataItem
 			}
 		}
 		
-		// 0 is SupplyStateDef.Idle.
-		if (supply.state == 0)
+		if (supply.state == SupplyStateDef.Idle)
 		{
 			if (robotOn)
 			{
@@ -287,7 +286,7 @@ public class SupplyItem : MonoBehaviour
 		#endregion
 		// While offline, both sides are marked and no data is read. On reconnect they reset to
 		// None, because SwitchUIEffect returns early while the offline marker is set.
-		if (data.LoginStatus != 1)
+		if (data.LoginStatus != (int)ConnectStatus.Logined)
 		{
 			leftData.effect = SupplyUIEffect.ClientOfflineEffect;
 			rightData.effect = SupplyUIEffect.ClientOfflineEffect;
@@ -305,13 +304,13 @@ public class SupplyItem : MonoBehaviour
 		}
 
 		// Other team IDs keep the previous indices.
-		if (data.ClientTeamID == 0)
+		if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)
 		{
 			leftIndex = 1;
 			rightIndex = 2;
 		}
 
-		if (data.ClientTeamID == 1)
+		if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_BLUE)
 		{
 			leftIndex = 3;
 			rightIndex = 4;
@@ -343,12 +342,12 @@ public class SupplyItem : MonoBehaviour
 		leftData.Supply = data.supplyStatus[leftIndex];
 		rightData.Supply = data.supplyStatus[rightIndex];
 
-		if (data.ClientTeamID == 0)
+		if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)
 		{
 			allBullets = data.supplyStatus[leftIndex].usableBullets;
 		}
 
-		if (data.ClientTeamID == 1)
+		if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_BLUE)
 		{
 			allBullets = data.supplyStatus[leftIndex].usableBullets;
 		}

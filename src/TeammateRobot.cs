@@ -99,7 +99,7 @@ public class TeammateRobot : MonoBehaviour
     void DoUpdate()
     {   
         // Any login status other than 1 draws the card as offline.
-        if (data.LoginStatus != 1)
+        if (data.LoginStatus != (int)ConnectStatus.Logined)
         {
             this.UpdateOffline();
             return;
@@ -107,7 +107,7 @@ public class TeammateRobot : MonoBehaviour
 
         // During GameProgressStatus 4, 5 and 6 a disconnected robot keeps its full card, and each
         // updater draws the disconnect state itself.
-        if (data.robotsData[m_id].robotStatus.connState == false && data.GameProgressStatus != 4 && data.GameProgressStatus != 5 && data.GameProgressStatus != 6)
+        if (data.robotsData[m_id].robotStatus.connState == false && data.GameProgressStatus != 4 && data.GameProgressStatus != (int)GameStatus.Playing && data.GameProgressStatus != 6)
         {
             this.UpdateOffline();
             return;
@@ -214,7 +214,7 @@ public class TeammateRobot : MonoBehaviour
 
         // Type 5 is the drone. It greys out when dead, disconnected or cooling down. Other robots
         // grey out only when dead and not revivable by the client.
-        if (data.robotsData[m_id].robotType == 5)
+        if (data.robotsData[m_id].robotType == (int)RobotType.Unmanned)
         {
             //无人机死亡、下线或cd大于0则显示灰掉的背景
             if (!data.robotsData[m_id].robotStatus.survivalState || data.robotsData[m_id].robotStatus.connState == false
@@ -236,7 +236,7 @@ public class TeammateRobot : MonoBehaviour
 
     void UpdateBlood()
     {   
-        if (data.robotsData[m_id].robotType != 5)//非无人机走正常血条显示
+        if (data.robotsData[m_id].robotType != (int)RobotType.Unmanned)//非无人机走正常血条显示
         {
             int hp = data.robotsData[m_id].curHP;
             int maxHp = data.robotsData[m_id].fixHP;
@@ -316,7 +316,7 @@ public class TeammateRobot : MonoBehaviour
 
             // The order of the branches sets priority: left, then disconnected, then warning, then
             // firing, then recharging. The warning branch keeps the previous fill.
-            if (!data.robotsData[m_id].robotStatus.survivalState && data.robotsData[m_id].robotStatus.joinState && data.robotsData[m_id].robotStatus.deathSubState == 10)
+            if (!data.robotsData[m_id].robotStatus.survivalState && data.robotsData[m_id].robotStatus.joinState && data.robotsData[m_id].robotStatus.deathSubState == (int)DeathSubState.Ban)
             {
                 //离开
                 this.blood_slid.fillAmount = 0.0f;
@@ -419,17 +419,17 @@ public class TeammateRobot : MonoBehaviour
         string whichTeam = (team == TeamType.Red) ? "red" : "blue";
         string whichImage = "soldier";
 
-        if (data.robotsData[m_id].robotType == 2)
+        if (data.robotsData[m_id].robotType == (int)RobotType.Hero)
         {
             whichImage = "hero";
         }
 
-        if (data.robotsData[m_id].robotType == 3)
+        if (data.robotsData[m_id].robotType == (int)RobotType.Engineer)
         {
             whichImage = "engineer";
         }
 
-        if (data.robotsData[m_id].robotType == 5)
+        if (data.robotsData[m_id].robotType == (int)RobotType.Unmanned)
         {
             whichImage = "airplane";
             //无人机同时没有存活，连接断开，cd大于0，这三个条件满足之一，则显示为灰色头像
@@ -455,8 +455,8 @@ public class TeammateRobot : MonoBehaviour
     /// </summary>
     void UpdateLevel()
     {
-        if (data.robotsData[m_id].robotType == 3
-            || data.robotsData[m_id].robotType == 5)
+        if (data.robotsData[m_id].robotType == (int)RobotType.Engineer
+            || data.robotsData[m_id].robotType == (int)RobotType.Unmanned)
         {
             if (level.IsActive())
             {
@@ -505,7 +505,7 @@ public class TeammateRobot : MonoBehaviour
 
         if (!data.robotsData[m_id].robotStatus.survivalState &&
             data.robotsData[m_id].robotStatus.joinState &&
-            data.robotsData[m_id].robotStatus.deathSubState == 10)
+            data.robotsData[m_id].robotStatus.deathSubState == (int)DeathSubState.Ban)
         {
             //离开
             this.tip.sprite = SpriteManager.Get("teammate_sendoff");
@@ -525,7 +525,7 @@ public class TeammateRobot : MonoBehaviour
         {
             if (!data.robotsData[m_id].robotStatus.survivalState &&//死亡
                 Utility.CheckRebornffExist(m_id) &&//有复活的buff
-                data.robotsData[m_id].robotType != 5)//不是无人机
+                data.robotsData[m_id].robotType != (int)RobotType.Unmanned)//不是无人机
             {
                 if (!this.reliving.IsActive())
                 {
@@ -534,7 +534,7 @@ public class TeammateRobot : MonoBehaviour
 
                 // Buff 10006 is the revive buff checked above. Progress is the elapsed share of
                 // its time, truncated to a whole percent.
-                var buffData = Utility.GetBuffByRobotID(m_id, 10006);
+                var buffData = Utility.GetBuffByRobotID(m_id, (int)rv.BUFF.REBORN);
                 int percent = (int)((1 - buffData.buff_left_time / buffData.buff_max_time) * 100);
                 this.reliving.text = string.Format("{0:F0}%", percent);
                 this.tip.gameObject.SetActive(false);
@@ -551,7 +551,7 @@ public class TeammateRobot : MonoBehaviour
     /// </summary>
     void UpdateBullet()
     {
-        if (data.robotsData[m_id].robotType == 5 && data.robotsData[m_id].robotStatus.survivalState && data.robotsData[m_id].robotStatus.connState)
+        if (data.robotsData[m_id].robotType == (int)RobotType.Unmanned && data.robotsData[m_id].robotStatus.survivalState && data.robotsData[m_id].robotStatus.connState)
         {
             float cur = 0;
             bool isFire = false;
@@ -628,7 +628,7 @@ public class TeammateRobot : MonoBehaviour
             cd = data.blueAirplaneStatus.cdleft;
         }
 
-        if (data.robotsData[m_id].robotType == 5)//无人机
+        if (data.robotsData[m_id].robotType == (int)RobotType.Unmanned)//无人机
         {
             if (!data.robotsData[m_id].robotStatus.survivalState || data.robotsData[m_id].robotStatus.connState == false
                 ||cd > 0)

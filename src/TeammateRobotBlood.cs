@@ -133,7 +133,7 @@ public class TeammateRobotBlood : MonoBehaviour
         }
 
         // Buff 10003 turns every segment green, overriding the team color.
-        if (Utility.CheckBuffExist(m_id, 10003) || Utility.CheckBuffExist(m_id, 10003))
+        if (Utility.CheckBuffExist(m_id, (int)rv.BUFF.RUNE) || Utility.CheckBuffExist(m_id, (int)rv.BUFF.RUNE))
         {
             foreach (var item in bloodArr)
             {

@@ -61,15 +61,15 @@ public class TopRoundItem : MonoBehaviour
     void UpdateScore()
     {
         // Index 0 is shown as red and index 1 as blue.
-        this.redscore.text = data.teamInfos[0].score.ToString();
-        this.bluescore.text = data.teamInfos[1].score.ToString();
+        this.redscore.text = data.teamInfos[RobotCampType.ROBOT_CAMP_TYPE_RED].score.ToString();
+        this.bluescore.text = data.teamInfos[RobotCampType.ROBOT_CAMP_TYPE_BLUE].score.ToString();
     }
 
     void UpdateTime()
     {
         // The clock runs only in stage 5, and 125 s shows "2:05". From 10 s down to 1 s the text
         // is larger and red, and 0 returns to normal.
-        if (data.GameProgressStatus == 5)
+        if (data.GameProgressStatus == (int)GameStatus.Playing)
         {
             int t = data.GameCountDownTime;
             this.time.text = string.Format("{0}:{1:D2}", t / 60, t % 60);

@@ -74,7 +74,7 @@ public class UILoginManager
                 m_net.SendProto(ProtoDef.LogoutClientReq, ProtoManager.StructToBytes(new ClientLogoutReq { seat = m_seat }));
             }
             m_net.Close();
-            m_data.LoginStatus = 0;
+            m_data.LoginStatus = (int)ConnectStatus.Unlogined;
             m_data.isLogouting = false;
             Debuger.Log(DebugLogEnum.GAMESERVICE, "已登出");
         });

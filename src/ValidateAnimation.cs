@@ -63,7 +63,7 @@ public class ValidateAnimation : MonoBehaviour
 
         // ClientTeamID counts red as 0 and blue as 1, while WinTeamID counts red as 1 and blue as
         // 2.
-        if (data.ClientTeamID == 0)//客户端红方
+        if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_RED)//客户端红方
         {
             if (winTeam == 1)//红方胜利
             {
@@ -77,7 +77,7 @@ public class ValidateAnimation : MonoBehaviour
             }
         }
 
-        if (data.ClientTeamID == 1)//客户端蓝方
+        if (data.ClientTeamID == RobotCampType.ROBOT_CAMP_TYPE_BLUE)//客户端蓝方
         {
             if (winTeam == 1)//红方胜利
             {

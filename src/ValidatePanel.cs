@@ -37,7 +37,7 @@ public class ValidatePanel : MonoBehaviour
     void Update()
     {
         // The panel lives only while GameProgressStatus is 6, and Escape closes it early.
-        if (this.data.GameProgressStatus != 6 && this.gameObject != null)
+        if (this.data.GameProgressStatus != (int)GameStatus.End && this.gameObject != null)
         {
             GameObject.Destroy(this.gameObject);
         }

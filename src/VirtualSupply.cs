@@ -162,7 +162,7 @@ public class VirtualSupply : MonoBehaviour {
         // be picked.
         if(m_data.LoginStatus != (int)LoginStatusDef.GameServerConnected 
             || Check.activeSelf
-            || m_data.GameProgressStatus != 5)
+            || m_data.GameProgressStatus != (int)GameStatus.Playing)
         {
             SetButtonEnable(Add50, false);
             SetButtonEnable(Add100, false);
